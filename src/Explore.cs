@@ -30,10 +30,11 @@ public class Explore : MonoBehaviour
 
     /// <summary>
     /// Only the local human player's units start the timer, so other teams never clear fog.
-    /// fogBucketGrid is set only by SetResourceController, which must run before the first tick.
+    /// fogBucketGrid is taken from resourceController here, before the first tick.
     /// </summary>
     public void SetTeamAndStartExploreTimer()
     {
+        SetResourceController(resourceController);
         photonView = GetComponent<PhotonView>();
 
         team = GetComponent<Team>();

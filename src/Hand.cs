@@ -11,6 +11,7 @@ public class Hand : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        vrPlatformSwitcher = FindObjectOfType<VRPlatformSwitcher>();
         if (vrPlatformSwitcher.platform == VRPlatformSwitcher.Platform.OVR)
         {
             hand = TransformUtils.FindTransform("RightHandAnchor");

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public static class VR
+{
+    public enum Platform { OculusGo, Quest, Rift, Vive, None }
+
+    /// <summary>
+    /// Reads the PlayerPrefs string "vrPlatform"; a missing or unknown name gives None.
+    /// </summary>
+    public static Platform GetPlatform()
+    {
+        Platform platform;
+        if (System.Enum.TryParse(PlayerPrefs.GetString("vrPlatform"), out platform))
+        {
+            return platform;
+        }
+        return Platform.None;
+    }
+}
