@@ -52,7 +52,8 @@ public static class Program
 
     static void Press(string name, TextWriter output)
     {
-        var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.interactable);
+        var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.interactable
+            && (b.name == name || b.GetComponentsInChildren<Text>().Any(t => t.text == name)));
         if (button == null) output.WriteLine("No button " + name + " on screen");
         else button.onClick.Invoke();
     }

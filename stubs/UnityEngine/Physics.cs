@@ -1,4 +1,5 @@
 // Stand-in for Unity's physics: colliders, rays and trigger messages.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -33,32 +34,347 @@ namespace UnityEngine
         internal static readonly List<Collider> all = new List<Collider>();
         internal override void Attached() { all.Add(this); }
         internal override void Detached() { all.Remove(this); }
+
+        public Bounds bounds { get { lock (Physics.sync) { Refresh(); return empty ? new Bounds(transform.position, Vector3.zero) : new Bounds((min + max) * 0.5f, max - min); } } }
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = new RaycastHit();
+            if (ray.direction == Vector3.zero || maxDistance < 0) return false;
+            lock (Physics.sync)
+            {
+                Refresh();
+                if (empty || !Cast(ray.origin, ray.direction, 0, maxDistance, ref hitInfo)) return false;
+            }
+            hitInfo.collider = this;
+            return true;
+        }
+        public Vector3 ClosestPoint(Vector3 position) { lock (Physics.sync) { Refresh(); return Closest(position); } }
+
+        // World cache, rebuilt when the transform (or the shape's own data) changes.
+        internal Vector3 min, max;
+        internal bool empty;
+        internal int stamp;
+        Transform cachedT;
+        int cachedVersion;
+        internal void Refresh()
+        {
+            var t = transform;
+            if ((object)t == cachedT && t.version == cachedVersion && !Changed()) return;
+            cachedT = t; cachedVersion = t.version;
+            Build(t);
+        }
+        internal virtual bool Changed() { return false; }
+        internal virtual void Build(Transform t) { empty = true; }
+        /// <summary>First contact of a sphere of radius r (0: a ray) moving along unit d, within maxT; origin-inside shapes are skipped.</summary>
+        internal virtual bool Cast(Vector3 o, Vector3 d, float r, float maxT, ref RaycastHit hit) { return false; }
+        internal virtual bool Overlaps(Vector3 bmin, Vector3 bmax) { return Physics.Aabb(min, max, bmin, bmax); }
+        internal virtual Vector3 Closest(Vector3 p) { return Vector3.Min(Vector3.Max(p, min), max); }
+
+        // Oriented box, used by BoxCollider and CapsuleCollider.
+        Vector3 bc, bh; Quaternion bq, bqi;
+        internal void BuildBox(Transform t, Vector3 center, Vector3 size)
+        {
+            Vector3 s = t.lossyScale;
+            bc = t.TransformPoint(center); bq = t.rotation; bqi = Quaternion.Inverse(bq);
+            bh = new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z)) * 0.5f;
+            Vector3 ax = bq * Vector3.right, ay = bq * Vector3.up, az = bq * Vector3.forward;
+            var e = new Vector3(Math.Abs(ax.x) * bh.x + Math.Abs(ay.x) * bh.y + Math.Abs(az.x) * bh.z,
+                Math.Abs(ax.y) * bh.x + Math.Abs(ay.y) * bh.y + Math.Abs(az.y) * bh.z,
+                Math.Abs(ax.z) * bh.x + Math.Abs(ay.z) * bh.y + Math.Abs(az.z) * bh.z);
+            min = bc - e; max = bc + e; empty = false;
+        }
+        internal bool CastBox(Vector3 o, Vector3 d, float r, float maxT, ref RaycastHit hit)
+        {
+            Vector3 lo = bqi * (o - bc), ld = bqi * d;
+            float tIn = float.NegativeInfinity, tOut = float.PositiveInfinity;
+            int axis = -1; float sign = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                float p = lo[i], v = ld[i], h = bh[i] + r;
+                if (Math.Abs(v) < 1e-12f) { if (p < -h || p > h) return false; continue; }
+                float t1 = (-h - p) / v, t2 = (h - p) / v;
+                if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
+                if (t1 > tIn) { tIn = t1; axis = i; sign = v > 0 ? -1 : 1; }
+                if (t2 < tOut) tOut = t2;
+            }
+            if (axis < 0 || tIn < 0 || tIn > tOut || tIn > maxT) return false;
+            var nl = Vector3.zero; nl[axis] = sign;
+            Vector3 n = bq * nl;
+            hit.distance = tIn; hit.normal = n; hit.point = o + d * tIn - n * r;
+            return true;
+        }
+        internal Vector3 ClosestBox(Vector3 p)
+        {
+            Vector3 l = bqi * (p - bc);
+            l = Vector3.Min(Vector3.Max(l, -bh), bh);
+            return bq * l + bc;
+        }
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center;
         public Vector3 size = Vector3.one;
+        Vector3 builtCenter, builtSize;
+        internal override bool Changed() { return !Physics.Same(center, builtCenter) || !Physics.Same(size, builtSize); }
+        internal override void Build(Transform t) { builtCenter = center; builtSize = size; BuildBox(t, center, size); }
+        internal override bool Cast(Vector3 o, Vector3 d, float r, float maxT, ref RaycastHit hit) { return CastBox(o, d, r, maxT, ref hit); }
+        internal override Vector3 Closest(Vector3 p) { return ClosestBox(p); }
     }
 
     public class SphereCollider : Collider
     {
         public Vector3 center;
         public float radius = 0.5f;
+        Vector3 builtCenter, wc; float builtRadius, wr;
+        internal override bool Changed() { return !Physics.Same(center, builtCenter) || radius != builtRadius; }
+        internal override void Build(Transform t)
+        {
+            builtCenter = center; builtRadius = radius;
+            Vector3 s = t.lossyScale;
+            wc = t.TransformPoint(center);
+            wr = Math.Abs(radius) * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+            min = wc - Vector3.one * wr; max = wc + Vector3.one * wr; empty = false;
+        }
+        internal override bool Cast(Vector3 o, Vector3 d, float r, float maxT, ref RaycastHit hit)
+        {
+            float R = wr + r;
+            Vector3 m = o - wc;
+            float b = Vector3.Dot(m, d), c = Vector3.Dot(m, m) - R * R;
+            if (c < 0 || b > 0) return false;
+            float disc = b * b - c;
+            if (disc < 0) return false;
+            float t = -b - (float)Math.Sqrt(disc);
+            if (t < 0 || t > maxT) return false;
+            Vector3 n = (o + d * t - wc) / R;
+            hit.distance = t; hit.normal = n; hit.point = wc + n * wr;
+            return true;
+        }
+        internal override Vector3 Closest(Vector3 p)
+        {
+            Vector3 v = p - wc;
+            return v.sqrMagnitude <= wr * wr ? p : wc + v.normalized * wr;
+        }
     }
 
+    /// <summary>Treated as a box of radius*2 by height by radius*2 along its direction axis.</summary>
     public class CapsuleCollider : Collider
     {
         public Vector3 center;
         public float radius = 0.5f;
         public float height = 2f;
+        public int direction = 1;
+        Vector3 builtCenter; float builtRadius, builtHeight; int builtDirection;
+        internal override bool Changed() { return !Physics.Same(center, builtCenter) || radius != builtRadius || height != builtHeight || direction != builtDirection; }
+        internal override void Build(Transform t)
+        {
+            builtCenter = center; builtRadius = radius; builtHeight = height; builtDirection = direction;
+            var size = Vector3.one * (radius * 2);
+            if (direction >= 0 && direction < 3) size[direction] = Math.Max(height, radius * 2);
+            BuildBox(t, center, size);
+        }
+        internal override bool Cast(Vector3 o, Vector3 d, float r, float maxT, ref RaycastHit hit) { return CastBox(o, d, r, maxT, ref hit); }
+        internal override Vector3 Closest(Vector3 p) { return ClosestBox(p); }
     }
 
+    /// <summary>Its sharedMesh's triangles in world space (both faces), binned in a grid over world XZ.</summary>
     public class MeshCollider : Collider
     {
         [SerializeField] Mesh m_SharedMesh;
         public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
         public bool convex;
+
+        Mesh builtMesh; int builtMeshVersion;
+        Vector3[] wv = new Vector3[0];
+        int[] tris = new int[0];
+        float gx, gz, cs, inv; int nx, nz;
+        int[] cellStart, cellTris; float[] cminY, cmaxY;
+
+        internal override bool Changed() { return (object)m_SharedMesh != builtMesh || (m_SharedMesh != null && m_SharedMesh.version != builtMeshVersion); }
+        internal override void Build(Transform t)
+        {
+            var mesh = m_SharedMesh;
+            builtMesh = mesh; builtMeshVersion = mesh == null ? 0 : mesh.version;
+            empty = true; tris = new int[0];
+            if (mesh == null) return;
+            Vector3[] v = mesh.VerticesNoCopy; int[] tr = mesh.TrianglesNoCopy;
+            Quaternion q = t.rotation; Vector3 s = t.lossyScale, p = t.position;
+            if (wv.Length != v.Length) wv = new Vector3[v.Length];
+            for (int i = 0; i < v.Length; i++) wv[i] = q * Vector3.Scale(s, v[i]) + p;
+            var list = new List<int>(tr.Length);
+            for (int i = 0; i + 2 < tr.Length; i += 3)
+            {
+                int a = tr[i], b = tr[i + 1], c = tr[i + 2];
+                if ((uint)a >= (uint)v.Length || (uint)b >= (uint)v.Length || (uint)c >= (uint)v.Length) continue;
+                list.Add(a); list.Add(b); list.Add(c);
+            }
+            if (list.Count == 0) return;
+            tris = list.ToArray();
+            min = max = wv[tris[0]];
+            foreach (int i in tris) { min = Vector3.Min(min, wv[i]); max = Vector3.Max(max, wv[i]); }
+            empty = false;
+            int n = tris.Length / 3;
+            float w = max.x - min.x, dz = max.z - min.z;
+            cs = (float)Math.Sqrt(Math.Max(w * dz, 1e-6) * 8.0 / n);
+            cs = Math.Max(cs, Math.Max(Math.Max(w, dz) / 256f, 0.05f));
+            inv = 1f / cs; gx = min.x; gz = min.z;
+            nx = (int)(w * inv) + 1; nz = (int)(dz * inv) + 1;
+            int cells = nx * nz;
+            cellStart = new int[cells + 1]; cminY = new float[cells]; cmaxY = new float[cells];
+            for (int c = 0; c < cells; c++) { cminY[c] = float.PositiveInfinity; cmaxY[c] = float.NegativeInfinity; }
+            for (int pass = 0; pass < 2; pass++)
+            {
+                int[] cursor = null;
+                if (pass == 1)
+                {
+                    for (int c = 0; c < cells; c++) cellStart[c + 1] += cellStart[c];
+                    cellTris = new int[cellStart[cells]];
+                    cursor = (int[])cellStart.Clone();
+                }
+                for (int k = 0; k < tris.Length; k += 3)
+                {
+                    Vector3 a = wv[tris[k]], b = wv[tris[k + 1]], c = wv[tris[k + 2]];
+                    int x0 = Cell(Math.Min(a.x, Math.Min(b.x, c.x)) - 1e-4f, gx, nx), x1 = Cell(Math.Max(a.x, Math.Max(b.x, c.x)) + 1e-4f, gx, nx);
+                    int z0 = Cell(Math.Min(a.z, Math.Min(b.z, c.z)) - 1e-4f, gz, nz), z1 = Cell(Math.Max(a.z, Math.Max(b.z, c.z)) + 1e-4f, gz, nz);
+                    float y0 = Math.Min(a.y, Math.Min(b.y, c.y)), y1 = Math.Max(a.y, Math.Max(b.y, c.y));
+                    for (int iz = z0; iz <= z1; iz++)
+                        for (int ix = x0; ix <= x1; ix++)
+                        {
+                            int cell = iz * nx + ix;
+                            if (pass == 0)
+                            {
+                                cellStart[cell + 1]++;
+                                if (y0 < cminY[cell]) cminY[cell] = y0;
+                                if (y1 > cmaxY[cell]) cmaxY[cell] = y1;
+                            }
+                            else cellTris[cursor[cell]++] = k;
+                        }
+                }
+            }
+        }
+
+        int Cell(float v, float g, int n)
+        {
+            float f = (v - g) * inv;
+            if (!(f >= 0)) return 0;
+            return f >= n ? n - 1 : (int)f;
+        }
+
+        /// <summary>Nearest triangle along the ray within [0, maxT]: 2D DDA over the grid cells the ray crosses.</summary>
+        bool RayMesh(Vector3 o, Vector3 d, float maxT, out float best, out int bestTri)
+        {
+            best = maxT; bestTri = -1;
+            float t0 = 0, t1 = maxT;
+            var eps = Vector3.one * 1e-3f;
+            if (!Physics.Slab(o, d, min - eps, max + eps, ref t0, ref t1)) return false;
+            int ix = Cell(o.x + d.x * t0, gx, nx), iz = Cell(o.z + d.z * t0, gz, nz);
+            int sx = d.x > 0 ? 1 : -1, sz = d.z > 0 ? 1 : -1;
+            float tmx = d.x != 0 ? (gx + (ix + (d.x > 0 ? 1 : 0)) * cs - o.x) / d.x : float.PositiveInfinity;
+            float tmz = d.z != 0 ? (gz + (iz + (d.z > 0 ? 1 : 0)) * cs - o.z) / d.z : float.PositiveInfinity;
+            float dtx = d.x != 0 ? cs / Math.Abs(d.x) : float.PositiveInfinity, dtz = d.z != 0 ? cs / Math.Abs(d.z) : float.PositiveInfinity;
+            float tEnter = t0;
+            while (true)
+            {
+                float tExit = Math.Min(t1, Math.Min(tmx, tmz));
+                int cell = iz * nx + ix;
+                float ya = o.y + d.y * tEnter, yb = o.y + d.y * Math.Max(tExit, tEnter);
+                if (Math.Max(ya, yb) >= cminY[cell] - 1e-3f && Math.Min(ya, yb) <= cmaxY[cell] + 1e-3f)
+                    for (int j = cellStart[cell], e = cellStart[cell + 1]; j < e; j++)
+                    {
+                        int k = cellTris[j];
+                        float t;
+                        if (Tri(o, d, wv[tris[k]], wv[tris[k + 1]], wv[tris[k + 2]], best, out t)) { best = t; bestTri = k; }
+                    }
+                if (bestTri >= 0 && best <= tExit) break;
+                if (tExit >= t1) break;
+                if (tmx < tmz) { ix += sx; tEnter = tmx; tmx += dtx; if (ix < 0 || ix >= nx) break; }
+                else { iz += sz; tEnter = tmz; tmz += dtz; if (iz < 0 || iz >= nz) break; }
+            }
+            return bestTri >= 0;
+        }
+
+        static bool Tri(Vector3 o, Vector3 d, Vector3 a, Vector3 b, Vector3 c, float maxT, out float t)
+        {
+            t = 0;
+            float e1x = b.x - a.x, e1y = b.y - a.y, e1z = b.z - a.z, e2x = c.x - a.x, e2y = c.y - a.y, e2z = c.z - a.z;
+            float px = d.y * e2z - d.z * e2y, py = d.z * e2x - d.x * e2z, pz = d.x * e2y - d.y * e2x;
+            float det = e1x * px + e1y * py + e1z * pz;
+            if (det > -1e-12f && det < 1e-12f) return false;
+            float id = 1f / det;
+            float tx = o.x - a.x, ty = o.y - a.y, tz = o.z - a.z;
+            float u = (tx * px + ty * py + tz * pz) * id;
+            if (u < 0 || u > 1) return false;
+            float qx = ty * e1z - tz * e1y, qy = tz * e1x - tx * e1z, qz = tx * e1y - ty * e1x;
+            float v = (d.x * qx + d.y * qy + d.z * qz) * id;
+            if (v < 0 || u + v > 1) return false;
+            t = (e2x * qx + e2y * qy + e2z * qz) * id;
+            return t >= 0 && t < maxT;
+        }
+
+        Vector3 Normal(int k, Vector3 d)
+        {
+            Vector3 a = wv[tris[k]];
+            Vector3 n = Vector3.Cross(wv[tris[k + 1]] - a, wv[tris[k + 2]] - a).normalized;
+            return Vector3.Dot(n, d) > 0 ? -n : n;
+        }
+
+        /// <summary>A sphere cast is the ray through the centre plus 8 rays offset by r around it; each hit's contact
+        /// distance is estimated from the hit triangle's plane, bounded by the exact contact with the hit point.</summary>
+        internal override bool Cast(Vector3 o, Vector3 d, float r, float maxT, ref RaycastHit hit)
+        {
+            float t; int k;
+            if (r <= 0)
+            {
+                if (!RayMesh(o, d, maxT, out t, out k)) return false;
+                hit.distance = t; hit.point = o + d * t; hit.normal = Normal(k, d);
+                return true;
+            }
+            Vector3 u = Vector3.Cross(d, Math.Abs(d.y) < 0.9f ? Vector3.up : Vector3.right).normalized, w = Vector3.Cross(d, u);
+            float bestT = float.PositiveInfinity, diag = r * 0.70710678f;
+            bool found = false;
+            for (int i = 0; i < 9; i++)
+            {
+                Vector3 off = i == 0 ? Vector3.zero : i == 1 ? u * r : i == 2 ? -u * r : i == 3 ? w * r : i == 4 ? -w * r
+                    : i == 5 ? (u + w) * diag : i == 6 ? (u - w) * diag : i == 7 ? (w - u) * diag : -(u + w) * diag;
+                if (!RayMesh(o + off, d, maxT + 2 * r, out t, out k)) continue;
+                Vector3 n = Normal(k, d);
+                float tPoint = i == 0 ? t - r : t;
+                float dn = -Vector3.Dot(d, n);
+                float tPlane = dn > 1e-6f ? (Vector3.Dot(o - wv[tris[k]], n) - r) / dn : float.NegativeInfinity;
+                float est = Math.Max(0, Math.Min(tPoint, Math.Max(tPlane, tPoint - r)));
+                if (est > maxT || est >= bestT) continue;
+                bestT = est; found = true;
+                hit.distance = est; hit.normal = n; hit.point = o + off + d * t;
+            }
+            return found;
+        }
+
+        internal override bool Overlaps(Vector3 bmin, Vector3 bmax)
+        {
+            if (empty || !Physics.Aabb(min, max, bmin, bmax)) return false;
+            int x0 = Cell(bmin.x, gx, nx), x1 = Cell(bmax.x, gx, nx), z0 = Cell(bmin.z, gz, nz), z1 = Cell(bmax.z, gz, nz);
+            for (int iz = z0; iz <= z1; iz++)
+                for (int ix = x0; ix <= x1; ix++)
+                {
+                    int cell = iz * nx + ix;
+                    if (cmaxY[cell] < bmin.y || cminY[cell] > bmax.y) continue;
+                    for (int j = cellStart[cell], e = cellStart[cell + 1]; j < e; j++)
+                    {
+                        int k = cellTris[j];
+                        Vector3 a = wv[tris[k]], b = wv[tris[k + 1]], c = wv[tris[k + 2]];
+                        if (Physics.Aabb(Vector3.Min(a, Vector3.Min(b, c)), Vector3.Max(a, Vector3.Max(b, c)), bmin, bmax)) return true;
+                    }
+                }
+            return false;
+        }
+
+        internal override Vector3 Closest(Vector3 p)
+        {
+            Vector3 o = new Vector3(p.x, max.y + 1, p.z);
+            float t; int k;
+            if (p.x >= min.x && p.x <= max.x && p.z >= min.z && p.z <= max.z && RayMesh(o, Vector3.down, float.PositiveInfinity, out t, out k)) return o + Vector3.down * t;
+            return base.Closest(p);
+        }
     }
 
     public class Rigidbody : Component
@@ -74,28 +390,228 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
+        public const int IgnoreRaycastLayer = 4;
+        public static bool queriesHitTriggers = true;
+        internal static readonly object sync = new object();
 
         public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Raycast(origin, direction, out h, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { RaycastHit h; return Raycast(origin, direction, out h, maxDistance, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { RaycastHit h; return Raycast(origin, direction, out h, maxDistance, layerMask); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q) { RaycastHit h; return Cast(origin, direction, 0, out h, maxDistance, layerMask, q); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { return Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            hitInfo = new RaycastHit();
-            return false;
-        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { return Cast(origin, direction, 0, out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q) { return Cast(origin, direction, 0, out hitInfo, maxDistance, layerMask, q); }
+        public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, float maxDistance) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, maxDistance, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, float maxDistance, int layerMask) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, maxDistance, layerMask); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q) { return Cast(ray.origin, ray.direction, 0, out hitInfo, maxDistance, layerMask, q); }
 
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo) { return SphereCast(origin, radius, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { return SphereCast(origin, radius, direction, out hitInfo, maxDistance, DefaultRaycastLayers); }
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { return Cast(origin, direction, Math.Max(radius, 0), out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal); }
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q) { return Cast(origin, direction, Math.Max(radius, 0), out hitInfo, maxDistance, layerMask, q); }
+        public static bool SphereCast(Ray ray, float radius) { RaycastHit h; return SphereCast(ray.origin, radius, ray.direction, out h, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool SphereCast(Ray ray, float radius, float maxDistance) { RaycastHit h; return SphereCast(ray.origin, radius, ray.direction, out h, maxDistance, DefaultRaycastLayers); }
+        public static bool SphereCast(Ray ray, float radius, float maxDistance, int layerMask) { RaycastHit h; return SphereCast(ray.origin, radius, ray.direction, out h, maxDistance, layerMask); }
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers); }
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo, maxDistance, layerMask); }
+
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        {
+            var hits = new List<RaycastHit>();
+            Vector3 d = direction.normalized;
+            if (d == Vector3.zero || maxDistance < 0) return hits.ToArray();
+            lock (sync)
+                foreach (var c in all)
+                {
+                    if (!Usable(c, layerMask, queriesHitTriggers)) continue;
+                    c.Refresh();
+                    float t0 = 0, t1 = maxDistance;
+                    if (c.empty || !Slab(origin, d, c.min, c.max, ref t0, ref t1) || !Live(c)) continue;
+                    var h = new RaycastHit();
+                    if (c.Cast(origin, d, 0, maxDistance, ref h)) { h.collider = c; hits.Add(h); }
+                }
+            return hits.ToArray();
+        }
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask); }
+
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
+        {
+            var found = new List<Collider>();
+            var e = Vector3.one * radius;
+            lock (sync)
+                foreach (var c in all)
+                {
+                    if (!Usable(c, layerMask, queriesHitTriggers)) continue;
+                    c.Refresh();
+                    if (c.empty || !Aabb(c.min, c.max, position - e, position + e) || !Live(c)) continue;
+                    if (c is MeshCollider ? c.Overlaps(position - e, position + e) : (c.Closest(position) - position).sqrMagnitude <= radius * radius) found.Add(c);
+                }
+            return found.ToArray();
+        }
+        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) { return OverlapSphere(position, radius, layerMask).Length > 0; }
+
+        static List<Collider> all { get { return Collider.all; } }
+
+        static bool Cast(Vector3 origin, Vector3 direction, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q)
         {
             hitInfo = new RaycastHit();
-            return false;
+            float len = direction.magnitude;
+            if (!(len > 1e-12f) || !(maxDistance >= 0)) return false;
+            Vector3 d = direction / len;
+            bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            float best = maxDistance;
+            bool found = false;
+            var grow = Vector3.one * radius;
+            lock (sync)
+            {
+                var list = Collider.all;
+                for (int i = 0; i < list.Count; i++)
+                {
+                    var c = list[i];
+                    if (!Usable(c, layerMask, triggers)) continue;
+                    c.Refresh();
+                    float t0 = 0, t1 = best;
+                    if (c.empty || !Slab(origin, d, c.min - grow, c.max + grow, ref t0, ref t1) || !Live(c)) continue;
+                    var h = new RaycastHit();
+                    if (!c.Cast(origin, d, radius, best, ref h) || (found && h.distance >= best)) continue;
+                    found = true; best = h.distance; h.collider = c; hitInfo = h;
+                }
+            }
+            return found;
         }
 
+        static bool Usable(Collider c, int mask, bool triggers)
+        {
+            if (c.destroyed || !c.enabled || (c.isTrigger && !triggers)) return false;
+            var go = c.gameObject;
+            return (object)go != null && ((1 << go.layer) & mask) != 0;
+        }
+        static bool Live(Collider c)
+        {
+            if (!c.gameObject.activeInHierarchy) return false;
+            var rb = c.GetComponentInParent<Rigidbody>();
+            return (object)rb == null || rb.detectCollisions;
+        }
+
+        internal static bool Same(Vector3 a, Vector3 b) { return a.x == b.x && a.y == b.y && a.z == b.z; }
+        internal static bool Aabb(Vector3 amin, Vector3 amax, Vector3 bmin, Vector3 bmax)
+        {
+            return amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y && amin.z <= bmax.z && amax.z >= bmin.z;
+        }
+        /// <summary>Clips [t0, t1] of the ray o + d t to the box; false if nothing is left.</summary>
+        internal static bool Slab(Vector3 o, Vector3 d, Vector3 bmin, Vector3 bmax, ref float t0, ref float t1)
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                float p = o[i], v = d[i], lo = bmin[i], hi = bmax[i];
+                if (v == 0) { if (p < lo || p > hi) return false; continue; }
+                float a = (lo - p) / v, b = (hi - p) / v;
+                if (a > b) { float x = a; a = b; b = x; }
+                if (a > t0) t0 = a;
+                if (b < t1) t1 = b;
+                if (t0 > t1) return false;
+            }
+            return true;
+        }
+
+        // ---- trigger messages ----
+
+        struct Pair { public Collider a, b; }
+        static Dictionary<long, Pair> pairs = new Dictionary<long, Pair>(), nextPairs = new Dictionary<long, Pair>();
+        static readonly List<Collider> live = new List<Collider>(), triggerList = new List<Collider>(), big = new List<Collider>();
+        static readonly Dictionary<long, List<Collider>> hash = new Dictionary<long, List<Collider>>();
+        static readonly Stack<List<Collider>> pool = new Stack<List<Collider>>();
+        const float HashCell = 8f;
+        static int stampCounter;
+
+        static int HC(float v) { float f = v / HashCell; return f < -1e6f ? -1000000 : f > 1e6f ? 1000000 : (int)Math.Floor(f); }
+        static long Key(int x, int z) { return ((long)x << 32) ^ (uint)z; }
+
         /// <summary>Called once a frame by the Host, before Update: trigger enter and exit messages.</summary>
-        internal static void Step() { }
+        internal static void Step()
+        {
+            List<Pair> enter = new List<Pair>(), exit = new List<Pair>();
+            lock (sync)
+            {
+                live.Clear(); triggerList.Clear();
+                bool anyTrigger = false;
+                foreach (var c in Collider.all) if (c.isTrigger && Usable(c, -1, true)) { anyTrigger = true; break; }
+                if (!anyTrigger && pairs.Count == 0) return;
+                nextPairs.Clear();
+                if (anyTrigger)
+                {
+                    foreach (var c in Collider.all)
+                    {
+                        if (!Usable(c, -1, true) || !Live(c)) continue;
+                        c.Refresh();
+                        if (c.empty) continue;
+                        live.Add(c);
+                        if (c.isTrigger) triggerList.Add(c);
+                    }
+                    foreach (var l in hash.Values) { l.Clear(); pool.Push(l); }
+                    hash.Clear(); big.Clear();
+                    foreach (var c in live)
+                    {
+                        int x0 = HC(c.min.x), x1 = HC(c.max.x), z0 = HC(c.min.z), z1 = HC(c.max.z);
+                        if ((long)(x1 - x0 + 1) * (z1 - z0 + 1) > 64) { big.Add(c); continue; }
+                        for (int x = x0; x <= x1; x++)
+                            for (int z = z0; z <= z1; z++)
+                            {
+                                List<Collider> l;
+                                long k = Key(x, z);
+                                if (!hash.TryGetValue(k, out l)) hash[k] = l = pool.Count > 0 ? pool.Pop() : new List<Collider>();
+                                l.Add(c);
+                            }
+                    }
+                    foreach (var t in triggerList)
+                    {
+                        int stamp = ++stampCounter;
+                        t.stamp = stamp;
+                        int x0 = HC(t.min.x), x1 = HC(t.max.x), z0 = HC(t.min.z), z1 = HC(t.max.z);
+                        if ((long)(x1 - x0 + 1) * (z1 - z0 + 1) > 64) { foreach (var c in live) Test(t, c, stamp); continue; }
+                        foreach (var c in big) Test(t, c, stamp);
+                        for (int x = x0; x <= x1; x++)
+                            for (int z = z0; z <= z1; z++)
+                            {
+                                List<Collider> l;
+                                if (hash.TryGetValue(Key(x, z), out l)) foreach (var c in l) Test(t, c, stamp);
+                            }
+                    }
+                }
+                foreach (var p in pairs) if (!nextPairs.ContainsKey(p.Key)) exit.Add(p.Value);
+                foreach (var p in nextPairs) if (!pairs.ContainsKey(p.Key)) enter.Add(p.Value);
+                var swap = pairs; pairs = nextPairs; nextPairs = swap;
+            }
+            foreach (var p in exit) { Send(p.a, "OnTriggerExit", p.b); Send(p.b, "OnTriggerExit", p.a); }
+            foreach (var p in enter) { Send(p.a, "OnTriggerEnter", p.b); Send(p.b, "OnTriggerEnter", p.a); }
+        }
+
+        static void Test(Collider t, Collider c, int stamp)
+        {
+            if (c.stamp == stamp) return;
+            c.stamp = stamp;
+            int ia = t.GetInstanceID(), ib = c.GetInstanceID();
+            long key = ia < ib ? ((long)ia << 32) | (uint)ib : ((long)ib << 32) | (uint)ia;
+            if (nextPairs.ContainsKey(key) || !Aabb(t.min, t.max, c.min, c.max)) return;
+            GameObject ga = t.gameObject, gb = c.gameObject;
+            if (ga == gb || ga.transform.IsChildOf(gb.transform) || gb.transform.IsChildOf(ga.transform)) return;
+            bool touch = c is MeshCollider ? c.Overlaps(t.min, t.max) : t is MeshCollider ? t.Overlaps(c.min, c.max) : true;
+            if (touch) nextPairs[key] = ia < ib ? new Pair { a = t, b = c } : new Pair { a = c, b = t };
+        }
+
+        static void Send(Collider self, string message, Collider other)
+        {
+            var go = self.gameObject;
+            if ((object)go == null || go.destroyed || !go.activeInHierarchy) return;
+            var mbs = new List<MonoBehaviour>();
+            foreach (var c in go.components) { var mb = c as MonoBehaviour; if ((object)mb != null) mbs.Add(mb); }
+            foreach (var mb in mbs) if (!mb.destroyed) Host.Message(mb, message, other);
+        }
     }
 }
