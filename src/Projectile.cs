@@ -75,8 +75,8 @@ public class Projectile : MonoBehaviour
 
         if (collisionParticleEffect != null)
         {
-            // This sets the team on the referenced effect, so the copies made in Explode take this
-            // team.
+            // This sets the team on the referenced effect; Explode gives each copy the team too,
+            // since Instantiate does not copy it.
             collisionParticleEffect.GetComponent<Team>().teamID = newTeamID;
         }
     }
@@ -86,6 +86,7 @@ public class Projectile : MonoBehaviour
         if (collisionParticleEffect != null)
         {
             GameObject newParticleEffect = GameObject.Instantiate(collisionParticleEffect, transform.position, Quaternion.identity);
+            newParticleEffect.GetComponent<Team>().teamID = team.teamID;
             ParticleExplosion particleExplosion = newParticleEffect.GetComponent<ParticleExplosion>();
             // Each copy gets this projectile's damage before it explodes.
             particleExplosion.damage = damage;
