@@ -144,8 +144,8 @@ namespace UnityEngine
         {
             string text = message == null ? "Null" : message.ToString();
             lock (history) history.Add(new KeyValuePair<LogType, string>(type, text));
-            var w = type == LogType.Log ? Console.Out : Console.Error;
-            w.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            // The player log, not the screen: standard error, so standard output shows what the host prints.
+            Console.Error.WriteLine(type == LogType.Log ? text : type + ": " + text);
         }
 
         public static void Log(object message) { Write(LogType.Log, message); }
