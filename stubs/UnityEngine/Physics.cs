@@ -185,69 +185,75 @@ namespace UnityEngine
         public bool convex;
 
         Mesh builtMesh; int builtMeshVersion;
-        Vector3[] wv = new Vector3[0];
-        int[] tris = new int[0];
+        float[] td = new float[0]; // per triangle: vertex a, edge b-a, edge c-a (world)
         float gx, gz, cs, inv; int nx, nz;
         int[] cellStart, cellTris; float[] cminY, cmaxY;
 
-        internal override bool Changed() { return (object)m_SharedMesh != builtMesh || (m_SharedMesh != null && m_SharedMesh.version != builtMeshVersion); }
+        internal override bool Changed() { return (object)m_SharedMesh != builtMesh || ((object)m_SharedMesh != null && m_SharedMesh.version != builtMeshVersion); }
         internal override void Build(Transform t)
         {
             var mesh = m_SharedMesh;
-            builtMesh = mesh; builtMeshVersion = mesh == null ? 0 : mesh.version;
-            empty = true; tris = new int[0];
-            if (mesh == null) return;
+            builtMesh = mesh; builtMeshVersion = (object)mesh == null ? 0 : mesh.version;
+            empty = true; td = new float[0];
+            if ((object)mesh == null) return;
             Vector3[] v = mesh.VerticesNoCopy; int[] tr = mesh.TrianglesNoCopy;
             Quaternion q = t.rotation; Vector3 s = t.lossyScale, p = t.position;
-            if (wv.Length != v.Length) wv = new Vector3[v.Length];
+            var wv = new Vector3[v.Length];
             for (int i = 0; i < v.Length; i++) wv[i] = q * Vector3.Scale(s, v[i]) + p;
-            var list = new List<int>(tr.Length);
+            int n = 0;
             for (int i = 0; i + 2 < tr.Length; i += 3)
+                if ((uint)tr[i] < (uint)v.Length && (uint)tr[i + 1] < (uint)v.Length && (uint)tr[i + 2] < (uint)v.Length) n++;
+            if (n == 0) return;
+            td = new float[n * 9];
+            float lx = float.PositiveInfinity, ly = lx, lz = lx, hx = float.NegativeInfinity, hy = hx, hz = hx;
+            for (int i = 0, j = 0; i + 2 < tr.Length; i += 3)
             {
-                int a = tr[i], b = tr[i + 1], c = tr[i + 2];
-                if ((uint)a >= (uint)v.Length || (uint)b >= (uint)v.Length || (uint)c >= (uint)v.Length) continue;
-                list.Add(a); list.Add(b); list.Add(c);
+                int ia = tr[i], ib = tr[i + 1], ic = tr[i + 2];
+                if ((uint)ia >= (uint)v.Length || (uint)ib >= (uint)v.Length || (uint)ic >= (uint)v.Length) continue;
+                Vector3 a = wv[ia], b = wv[ib], c = wv[ic];
+                td[j] = a.x; td[j + 1] = a.y; td[j + 2] = a.z;
+                td[j + 3] = b.x - a.x; td[j + 4] = b.y - a.y; td[j + 5] = b.z - a.z;
+                td[j + 6] = c.x - a.x; td[j + 7] = c.y - a.y; td[j + 8] = c.z - a.z;
+                j += 9;
+                lx = Math.Min(lx, Math.Min(a.x, Math.Min(b.x, c.x))); hx = Math.Max(hx, Math.Max(a.x, Math.Max(b.x, c.x)));
+                ly = Math.Min(ly, Math.Min(a.y, Math.Min(b.y, c.y))); hy = Math.Max(hy, Math.Max(a.y, Math.Max(b.y, c.y)));
+                lz = Math.Min(lz, Math.Min(a.z, Math.Min(b.z, c.z))); hz = Math.Max(hz, Math.Max(a.z, Math.Max(b.z, c.z)));
             }
-            if (list.Count == 0) return;
-            tris = list.ToArray();
-            min = max = wv[tris[0]];
-            foreach (int i in tris) { min = Vector3.Min(min, wv[i]); max = Vector3.Max(max, wv[i]); }
+            min = new Vector3(lx, ly, lz); max = new Vector3(hx, hy, hz);
             empty = false;
-            int n = tris.Length / 3;
             float w = max.x - min.x, dz = max.z - min.z;
-            cs = (float)Math.Sqrt(Math.Max(w * dz, 1e-6) * 8.0 / n);
-            cs = Math.Max(cs, Math.Max(Math.Max(w, dz) / 256f, 0.05f));
-            inv = 1f / cs; gx = min.x; gz = min.z;
-            nx = (int)(w * inv) + 1; nz = (int)(dz * inv) + 1;
+            cs = (float)Math.Sqrt(Math.Max(w * dz, 1e-6) * 2.0 / n);
+            cs = Math.Max(cs, Math.Max(Math.Max(w, dz) / 512f, 0.05f));
+            inv = 1f / cs;
+            // Offset so that cell edges miss grid-aligned vertices.
+            gx = min.x - cs * 0.381966f; gz = min.z - cs * 0.381966f;
+            nx = (int)((max.x - gx) * inv) + 1; nz = (int)((max.z - gz) * inv) + 1;
             int cells = nx * nz;
             cellStart = new int[cells + 1]; cminY = new float[cells]; cmaxY = new float[cells];
             for (int c = 0; c < cells; c++) { cminY[c] = float.PositiveInfinity; cmaxY[c] = float.NegativeInfinity; }
+            int[] cursor = null;
             for (int pass = 0; pass < 2; pass++)
             {
-                int[] cursor = null;
                 if (pass == 1)
                 {
                     for (int c = 0; c < cells; c++) cellStart[c + 1] += cellStart[c];
                     cellTris = new int[cellStart[cells]];
                     cursor = (int[])cellStart.Clone();
                 }
-                for (int k = 0; k < tris.Length; k += 3)
+                for (int k = 0, j = 0; k < n; k++, j += 9)
                 {
-                    Vector3 a = wv[tris[k]], b = wv[tris[k + 1]], c = wv[tris[k + 2]];
-                    int x0 = Cell(Math.Min(a.x, Math.Min(b.x, c.x)) - 1e-4f, gx, nx), x1 = Cell(Math.Max(a.x, Math.Max(b.x, c.x)) + 1e-4f, gx, nx);
-                    int z0 = Cell(Math.Min(a.z, Math.Min(b.z, c.z)) - 1e-4f, gz, nz), z1 = Cell(Math.Max(a.z, Math.Max(b.z, c.z)) + 1e-4f, gz, nz);
-                    float y0 = Math.Min(a.y, Math.Min(b.y, c.y)), y1 = Math.Max(a.y, Math.Max(b.y, c.y));
+                    float ax = td[j], ay = td[j + 1], az = td[j + 2], bx = ax + td[j + 3], by = ay + td[j + 4], bz = az + td[j + 5], cx = ax + td[j + 6], cy = ay + td[j + 7], cz = az + td[j + 8];
+                    int x0 = Cell(Math.Min(ax, Math.Min(bx, cx)) - 1e-4f, gx, nx), x1 = Cell(Math.Max(ax, Math.Max(bx, cx)) + 1e-4f, gx, nx);
+                    int z0 = Cell(Math.Min(az, Math.Min(bz, cz)) - 1e-4f, gz, nz), z1 = Cell(Math.Max(az, Math.Max(bz, cz)) + 1e-4f, gz, nz);
+                    float y0 = Math.Min(ay, Math.Min(by, cy)), y1 = Math.Max(ay, Math.Max(by, cy));
                     for (int iz = z0; iz <= z1; iz++)
                         for (int ix = x0; ix <= x1; ix++)
                         {
                             int cell = iz * nx + ix;
-                            if (pass == 0)
-                            {
-                                cellStart[cell + 1]++;
-                                if (y0 < cminY[cell]) cminY[cell] = y0;
-                                if (y1 > cmaxY[cell]) cmaxY[cell] = y1;
-                            }
-                            else cellTris[cursor[cell]++] = k;
+                            if (pass == 1) { cellTris[cursor[cell]++] = j; continue; }
+                            cellStart[cell + 1]++;
+                            if (y0 < cminY[cell]) cminY[cell] = y0;
+                            if (y1 > cmaxY[cell]) cmaxY[cell] = y1;
                         }
                 }
             }
@@ -265,25 +271,39 @@ namespace UnityEngine
         {
             best = maxT; bestTri = -1;
             float t0 = 0, t1 = maxT;
-            var eps = Vector3.one * 1e-3f;
+            var eps = new Vector3(1e-3f, 1e-3f, 1e-3f);
             if (!Physics.Slab(o, d, min - eps, max + eps, ref t0, ref t1)) return false;
-            int ix = Cell(o.x + d.x * t0, gx, nx), iz = Cell(o.z + d.z * t0, gz, nz);
-            int sx = d.x > 0 ? 1 : -1, sz = d.z > 0 ? 1 : -1;
-            float tmx = d.x != 0 ? (gx + (ix + (d.x > 0 ? 1 : 0)) * cs - o.x) / d.x : float.PositiveInfinity;
-            float tmz = d.z != 0 ? (gz + (iz + (d.z > 0 ? 1 : 0)) * cs - o.z) / d.z : float.PositiveInfinity;
-            float dtx = d.x != 0 ? cs / Math.Abs(d.x) : float.PositiveInfinity, dtz = d.z != 0 ? cs / Math.Abs(d.z) : float.PositiveInfinity;
+            float ox = o.x, oy = o.y, oz = o.z, dx = d.x, dy = d.y, dz = d.z;
+            int ix = Cell(ox + dx * t0, gx, nx), iz = Cell(oz + dz * t0, gz, nz);
+            int sx = dx > 0 ? 1 : -1, sz = dz > 0 ? 1 : -1;
+            float tmx = dx != 0 ? (gx + (ix + (dx > 0 ? 1 : 0)) * cs - ox) / dx : float.PositiveInfinity;
+            float tmz = dz != 0 ? (gz + (iz + (dz > 0 ? 1 : 0)) * cs - oz) / dz : float.PositiveInfinity;
+            float dtx = dx != 0 ? cs / Math.Abs(dx) : float.PositiveInfinity, dtz = dz != 0 ? cs / Math.Abs(dz) : float.PositiveInfinity;
             float tEnter = t0;
+            float[] T = td;
             while (true)
             {
                 float tExit = Math.Min(t1, Math.Min(tmx, tmz));
                 int cell = iz * nx + ix;
-                float ya = o.y + d.y * tEnter, yb = o.y + d.y * Math.Max(tExit, tEnter);
+                float ya = oy + dy * tEnter, yb = oy + dy * Math.Max(tExit, tEnter);
                 if (Math.Max(ya, yb) >= cminY[cell] - 1e-3f && Math.Min(ya, yb) <= cmaxY[cell] + 1e-3f)
-                    for (int j = cellStart[cell], e = cellStart[cell + 1]; j < e; j++)
+                    for (int i = cellStart[cell], e = cellStart[cell + 1]; i < e; i++)
                     {
-                        int k = cellTris[j];
-                        float t;
-                        if (Tri(o, d, wv[tris[k]], wv[tris[k + 1]], wv[tris[k + 2]], best, out t)) { best = t; bestTri = k; }
+                        // Moller-Trumbore, both faces.
+                        int j = cellTris[i];
+                        float e1x = T[j + 3], e1y = T[j + 4], e1z = T[j + 5], e2x = T[j + 6], e2y = T[j + 7], e2z = T[j + 8];
+                        float px = dy * e2z - dz * e2y, py = dz * e2x - dx * e2z, pz = dx * e2y - dy * e2x;
+                        float det = e1x * px + e1y * py + e1z * pz;
+                        if (det > -1e-12f && det < 1e-12f) continue;
+                        float id = 1f / det;
+                        float tx = ox - T[j], ty = oy - T[j + 1], tz = oz - T[j + 2];
+                        float u = (tx * px + ty * py + tz * pz) * id;
+                        if (u < 0 || u > 1) continue;
+                        float qx = ty * e1z - tz * e1y, qy = tz * e1x - tx * e1z, qz = tx * e1y - ty * e1x;
+                        float v = (dx * qx + dy * qy + dz * qz) * id;
+                        if (v < 0 || u + v > 1) continue;
+                        float t = (e2x * qx + e2y * qy + e2z * qz) * id;
+                        if (t >= 0 && t < best) { best = t; bestTri = j; }
                     }
                 if (bestTri >= 0 && best <= tExit) break;
                 if (tExit >= t1) break;
@@ -293,28 +313,9 @@ namespace UnityEngine
             return bestTri >= 0;
         }
 
-        static bool Tri(Vector3 o, Vector3 d, Vector3 a, Vector3 b, Vector3 c, float maxT, out float t)
+        Vector3 Normal(int j, Vector3 d)
         {
-            t = 0;
-            float e1x = b.x - a.x, e1y = b.y - a.y, e1z = b.z - a.z, e2x = c.x - a.x, e2y = c.y - a.y, e2z = c.z - a.z;
-            float px = d.y * e2z - d.z * e2y, py = d.z * e2x - d.x * e2z, pz = d.x * e2y - d.y * e2x;
-            float det = e1x * px + e1y * py + e1z * pz;
-            if (det > -1e-12f && det < 1e-12f) return false;
-            float id = 1f / det;
-            float tx = o.x - a.x, ty = o.y - a.y, tz = o.z - a.z;
-            float u = (tx * px + ty * py + tz * pz) * id;
-            if (u < 0 || u > 1) return false;
-            float qx = ty * e1z - tz * e1y, qy = tz * e1x - tx * e1z, qz = tx * e1y - ty * e1x;
-            float v = (d.x * qx + d.y * qy + d.z * qz) * id;
-            if (v < 0 || u + v > 1) return false;
-            t = (e2x * qx + e2y * qy + e2z * qz) * id;
-            return t >= 0 && t < maxT;
-        }
-
-        Vector3 Normal(int k, Vector3 d)
-        {
-            Vector3 a = wv[tris[k]];
-            Vector3 n = Vector3.Cross(wv[tris[k + 1]] - a, wv[tris[k + 2]] - a).normalized;
+            Vector3 n = Vector3.Cross(new Vector3(td[j + 3], td[j + 4], td[j + 5]), new Vector3(td[j + 6], td[j + 7], td[j + 8])).normalized;
             return Vector3.Dot(n, d) > 0 ? -n : n;
         }
 
@@ -340,7 +341,7 @@ namespace UnityEngine
                 Vector3 n = Normal(k, d);
                 float tPoint = i == 0 ? t - r : t;
                 float dn = -Vector3.Dot(d, n);
-                float tPlane = dn > 1e-6f ? (Vector3.Dot(o - wv[tris[k]], n) - r) / dn : float.NegativeInfinity;
+                float tPlane = dn > 1e-6f ? (Vector3.Dot(o - new Vector3(td[k], td[k + 1], td[k + 2]), n) - r) / dn : float.NegativeInfinity;
                 float est = Math.Max(0, Math.Min(tPoint, Math.Max(tPlane, tPoint - r)));
                 if (est > maxT || est >= bestT) continue;
                 bestT = est; found = true;
@@ -358,10 +359,11 @@ namespace UnityEngine
                 {
                     int cell = iz * nx + ix;
                     if (cmaxY[cell] < bmin.y || cminY[cell] > bmax.y) continue;
-                    for (int j = cellStart[cell], e = cellStart[cell + 1]; j < e; j++)
+                    for (int i = cellStart[cell], e = cellStart[cell + 1]; i < e; i++)
                     {
-                        int k = cellTris[j];
-                        Vector3 a = wv[tris[k]], b = wv[tris[k + 1]], c = wv[tris[k + 2]];
+                        int j = cellTris[i];
+                        var a = new Vector3(td[j], td[j + 1], td[j + 2]);
+                        Vector3 b = a + new Vector3(td[j + 3], td[j + 4], td[j + 5]), c = a + new Vector3(td[j + 6], td[j + 7], td[j + 8]);
                         if (Physics.Aabb(Vector3.Min(a, Vector3.Min(b, c)), Vector3.Max(a, Vector3.Max(b, c)), bmin, bmax)) return true;
                     }
                 }
@@ -467,7 +469,6 @@ namespace UnityEngine
             bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
             float best = maxDistance;
             bool found = false;
-            var grow = Vector3.one * radius;
             lock (sync)
             {
                 var list = Collider.all;
@@ -477,7 +478,8 @@ namespace UnityEngine
                     if (!Usable(c, layerMask, triggers)) continue;
                     c.Refresh();
                     float t0 = 0, t1 = best;
-                    if (c.empty || !Slab(origin, d, c.min - grow, c.max + grow, ref t0, ref t1) || !Live(c)) continue;
+                    if (c.empty || !Axis(origin.x, d.x, c.min.x - radius, c.max.x + radius, ref t0, ref t1) || !Axis(origin.z, d.z, c.min.z - radius, c.max.z + radius, ref t0, ref t1)
+                        || !Axis(origin.y, d.y, c.min.y - radius, c.max.y + radius, ref t0, ref t1) || !Live(c)) continue;
                     var h = new RaycastHit();
                     if (!c.Cast(origin, d, radius, best, ref h) || (found && h.distance >= best)) continue;
                     found = true; best = h.distance; h.collider = c; hitInfo = h;
@@ -495,8 +497,13 @@ namespace UnityEngine
         static bool Live(Collider c)
         {
             if (!c.gameObject.activeInHierarchy) return false;
-            var rb = c.GetComponentInParent<Rigidbody>();
-            return (object)rb == null || rb.detectCollisions;
+            for (var t = c.transform; (object)t != null; t = t.parentField)
+                foreach (var comp in t.gameObject.components)
+                {
+                    var rb = comp as Rigidbody;
+                    if ((object)rb != null && !rb.destroyed) return rb.detectCollisions;
+                }
+            return true;
         }
 
         internal static bool Same(Vector3 a, Vector3 b) { return a.x == b.x && a.y == b.y && a.z == b.z; }
@@ -507,80 +514,82 @@ namespace UnityEngine
         /// <summary>Clips [t0, t1] of the ray o + d t to the box; false if nothing is left.</summary>
         internal static bool Slab(Vector3 o, Vector3 d, Vector3 bmin, Vector3 bmax, ref float t0, ref float t1)
         {
-            for (int i = 0; i < 3; i++)
-            {
-                float p = o[i], v = d[i], lo = bmin[i], hi = bmax[i];
-                if (v == 0) { if (p < lo || p > hi) return false; continue; }
-                float a = (lo - p) / v, b = (hi - p) / v;
-                if (a > b) { float x = a; a = b; b = x; }
-                if (a > t0) t0 = a;
-                if (b < t1) t1 = b;
-                if (t0 > t1) return false;
-            }
-            return true;
+            return Axis(o.x, d.x, bmin.x, bmax.x, ref t0, ref t1) && Axis(o.y, d.y, bmin.y, bmax.y, ref t0, ref t1) && Axis(o.z, d.z, bmin.z, bmax.z, ref t0, ref t1);
+        }
+        static bool Axis(float p, float v, float lo, float hi, ref float t0, ref float t1)
+        {
+            if (v == 0) return p >= lo && p <= hi;
+            float a = (lo - p) / v, b = (hi - p) / v;
+            if (a > b) { float x = a; a = b; b = x; }
+            if (a > t0) t0 = a;
+            if (b < t1) t1 = b;
+            return t0 <= t1;
         }
 
         // ---- trigger messages ----
 
         struct Pair { public Collider a, b; }
         static Dictionary<long, Pair> pairs = new Dictionary<long, Pair>(), nextPairs = new Dictionary<long, Pair>();
-        static readonly List<Collider> live = new List<Collider>(), triggerList = new List<Collider>(), big = new List<Collider>();
-        static readonly Dictionary<long, List<Collider>> hash = new Dictionary<long, List<Collider>>();
-        static readonly Stack<List<Collider>> pool = new Stack<List<Collider>>();
+        static readonly List<Collider> triggerList = new List<Collider>(), bigTriggers = new List<Collider>();
+        // Spatial hash of the triggers over XZ: cells of HashCell units folded into a fixed table, reset by stamp.
         const float HashCell = 8f;
-        static int stampCounter;
+        const int HashSize = 4096;
+        static readonly List<Collider>[] buckets = new List<Collider>[HashSize];
+        static readonly int[] bucketStamp = new int[HashSize];
+        static int hashStamp, stampCounter;
 
-        static int HC(float v) { float f = v / HashCell; return f < -1e6f ? -1000000 : f > 1e6f ? 1000000 : (int)Math.Floor(f); }
-        static long Key(int x, int z) { return ((long)x << 32) ^ (uint)z; }
+        static int HC(float v) { float f = v * (1f / HashCell); if (!(f > -1e6f)) return -1000000; if (f > 1e6f) return 1000000; int i = (int)f; return f < i ? i - 1 : i; }
+        static int Bucket(int x, int z) { return ((x * 73856093) ^ (z * 19349663)) & (HashSize - 1); }
 
         /// <summary>Called once a frame by the Host, before Update: trigger enter and exit messages.</summary>
         internal static void Step()
         {
-            List<Pair> enter = new List<Pair>(), exit = new List<Pair>();
+            var enter = new List<Pair>();
+            var exit = new List<Pair>();
             lock (sync)
             {
-                live.Clear(); triggerList.Clear();
-                bool anyTrigger = false;
-                foreach (var c in Collider.all) if (c.isTrigger && Usable(c, -1, true)) { anyTrigger = true; break; }
-                if (!anyTrigger && pairs.Count == 0) return;
-                nextPairs.Clear();
-                if (anyTrigger)
+                var list = Collider.all;
+                triggerList.Clear(); bigTriggers.Clear();
+                for (int i = 0; i < list.Count; i++)
                 {
-                    foreach (var c in Collider.all)
-                    {
-                        if (!Usable(c, -1, true) || !Live(c)) continue;
-                        c.Refresh();
-                        if (c.empty) continue;
-                        live.Add(c);
-                        if (c.isTrigger) triggerList.Add(c);
-                    }
-                    foreach (var l in hash.Values) { l.Clear(); pool.Push(l); }
-                    hash.Clear(); big.Clear();
-                    foreach (var c in live)
-                    {
-                        int x0 = HC(c.min.x), x1 = HC(c.max.x), z0 = HC(c.min.z), z1 = HC(c.max.z);
-                        if ((long)(x1 - x0 + 1) * (z1 - z0 + 1) > 64) { big.Add(c); continue; }
-                        for (int x = x0; x <= x1; x++)
-                            for (int z = z0; z <= z1; z++)
-                            {
-                                List<Collider> l;
-                                long k = Key(x, z);
-                                if (!hash.TryGetValue(k, out l)) hash[k] = l = pool.Count > 0 ? pool.Pop() : new List<Collider>();
-                                l.Add(c);
-                            }
-                    }
+                    var c = list[i];
+                    if (!c.isTrigger || !Usable(c, -1, true) || !Live(c)) continue;
+                    c.Refresh();
+                    if (!c.empty) triggerList.Add(c);
+                }
+                if (triggerList.Count == 0 && pairs.Count == 0) return;
+                nextPairs.Clear();
+                if (triggerList.Count > 0)
+                {
+                    int frame = ++hashStamp;
                     foreach (var t in triggerList)
                     {
-                        int stamp = ++stampCounter;
-                        t.stamp = stamp;
                         int x0 = HC(t.min.x), x1 = HC(t.max.x), z0 = HC(t.min.z), z1 = HC(t.max.z);
-                        if ((long)(x1 - x0 + 1) * (z1 - z0 + 1) > 64) { foreach (var c in live) Test(t, c, stamp); continue; }
-                        foreach (var c in big) Test(t, c, stamp);
+                        if ((long)(x1 - x0 + 1) * (z1 - z0 + 1) > 64) { bigTriggers.Add(t); continue; }
                         for (int x = x0; x <= x1; x++)
                             for (int z = z0; z <= z1; z++)
                             {
-                                List<Collider> l;
-                                if (hash.TryGetValue(Key(x, z), out l)) foreach (var c in l) Test(t, c, stamp);
+                                int h = Bucket(x, z);
+                                if (buckets[h] == null) buckets[h] = new List<Collider>();
+                                if (bucketStamp[h] != frame) { bucketStamp[h] = frame; buckets[h].Clear(); }
+                                if (!buckets[h].Contains(t)) buckets[h].Add(t);
+                            }
+                    }
+                    for (int i = 0; i < list.Count; i++)
+                    {
+                        var c = list[i];
+                        if (!Usable(c, -1, true)) continue;
+                        c.Refresh();
+                        if (c.empty) continue;
+                        int stamp = ++stampCounter, live = 0;
+                        int x0 = HC(c.min.x), x1 = HC(c.max.x), z0 = HC(c.min.z), z1 = HC(c.max.z);
+                        if ((long)(x1 - x0 + 1) * (z1 - z0 + 1) > 64) { foreach (var t in triggerList) Test(t, c, stamp, ref live); continue; }
+                        foreach (var t in bigTriggers) Test(t, c, stamp, ref live);
+                        for (int x = x0; x <= x1; x++)
+                            for (int z = z0; z <= z1; z++)
+                            {
+                                int h = Bucket(x, z);
+                                if (bucketStamp[h] == frame) foreach (var t in buckets[h]) Test(t, c, stamp, ref live);
                             }
                     }
                 }
@@ -592,15 +601,19 @@ namespace UnityEngine
             foreach (var p in enter) { Send(p.a, "OnTriggerEnter", p.b); Send(p.b, "OnTriggerEnter", p.a); }
         }
 
-        static void Test(Collider t, Collider c, int stamp)
+        /// <summary>Trigger t against collider c (live: 0 not yet known, 1 yes, -1 no).</summary>
+        static void Test(Collider t, Collider c, int stamp, ref int live)
         {
-            if (c.stamp == stamp) return;
-            c.stamp = stamp;
+            if ((object)t == c || t.stamp == stamp) return;
+            t.stamp = stamp;
+            if (!Aabb(t.min, t.max, c.min, c.max)) return;
             int ia = t.GetInstanceID(), ib = c.GetInstanceID();
             long key = ia < ib ? ((long)ia << 32) | (uint)ib : ((long)ib << 32) | (uint)ia;
-            if (nextPairs.ContainsKey(key) || !Aabb(t.min, t.max, c.min, c.max)) return;
+            if (nextPairs.ContainsKey(key)) return;
+            if (live == 0) live = Live(c) ? 1 : -1;
+            if (live < 0) return;
             GameObject ga = t.gameObject, gb = c.gameObject;
-            if (ga == gb || ga.transform.IsChildOf(gb.transform) || gb.transform.IsChildOf(ga.transform)) return;
+            if ((object)ga == gb || ga.transform.IsChildOf(gb.transform) || gb.transform.IsChildOf(ga.transform)) return;
             bool touch = c is MeshCollider ? c.Overlaps(t.min, t.max) : t is MeshCollider ? t.Overlaps(c.min, c.max) : true;
             if (touch) nextPairs[key] = ia < ib ? new Pair { a = t, b = c } : new Pair { a = c, b = t };
         }
