@@ -19,6 +19,9 @@ public static partial class SceneBuilder
     {
         ResourceController = ScriptableObject.CreateInstance<ResourceControllerScriptableObject>();
         ResourceController.name = "ResourceController";
+        // The asset's team materials, in the order of StratPlayerList's colours.
+        ResourceController.teamMaterial = System.Array.ConvertAll(new[] { Color.blue, Color.red, Color.yellow, Color.green, Color.magenta, Color.cyan, Color.gray },
+            c => new Material(Shader.Find("Standard")) { color = c });
         using (Host.Assets()) MakePrefabs();
         Host.RegisterScene(FlatMap, () => BuildGame(true));
         Host.RegisterScene(ProceduralMap, () => BuildGame(true));

@@ -289,7 +289,7 @@ public class ResourceControllerScriptableObject : ScriptableObject {
 	}
 
 	public int GetEnemyCount(Team team) {
-		var playerCount = stratPlayerList.playerCount;
+		var playerCount = stratPlayerList.players.Count;
 		int count = 0;
 		for (int i = 0; i < playerCount; i++)
 		{
