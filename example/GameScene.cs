@@ -83,6 +83,7 @@ public static partial class SceneBuilder
         var trigger = Add<BoxCollider>(projectile);
         trigger.isTrigger = true;
         trigger.size = Vector3.one * 0.3f;
+        Add<Rigidbody>(projectile).isKinematic = true; // Unity sends trigger messages only when a body takes part
         Add<AudioSource>(projectile);
         var p = Add<Projectile>(projectile);
         p.collisionParticleEffect = explosion;
@@ -283,6 +284,7 @@ public static partial class SceneBuilder
         // The VR player's rig.
         var vrRig = Make<StratPlayerCameraRigSetter>("VRCameraRig");
         vrRig.teamType = StratPlayer.TeamType.VR;
+        vrRig.transform.position = new Vector3(0, 1, 0); // standing on the baked ground
         Add<VRPlatformSwitcher>(vrRig.gameObject).platform = VRPlatformSwitcher.Platform.OVR;
         var vrCamera = Child(vrRig.transform, "CenterEyeAnchor");
         vrCamera.tag = "MainCameraVR";
@@ -291,8 +293,10 @@ public static partial class SceneBuilder
         rightHand.transform.localPosition = new Vector3(0.3f, 1.2f, 0.3f);
         rightHand.transform.localRotation = Quaternion.Euler(30, 0, 0);
         var controller = Add<VRController>(rightHand);
+        controller.usesJoystick = true;
         var hand = Make<Hand>("Hand");
-        var vrPointer = PointerObject(hand.transform, "VRPointer");
+        // The laser points where the controller points; the hand itself keeps the world's axes.
+        var vrPointer = PointerObject(rightHand.transform, "VRPointer");
         var vrPlacer = Make<VRBuildingPlacer>("VRBuildingPlacer");
         vrPlacer.vrController = controller;
         vrPlacer.hand = hand.transform;

@@ -48,7 +48,7 @@ public class BuildingConstruction : MonoBehaviour
             // Progress is rebuilt from visualHealth each frame, so health and time stay
             // proportional: maxHealth 100, secondsToConstruct 20, visualHealth 50 gives 10 s.
             constructed = (visualHealth/health.maxHealth)*secondsToConstruct;
-            constructed += Time.deltaTime * gameSettings.gameSpeed;
+            constructed = Mathf.Min(constructed + Time.deltaTime * gameSettings.gameSpeed, secondsToConstruct);
             visualHealth = (constructed/secondsToConstruct)*health.maxHealth;
 
             

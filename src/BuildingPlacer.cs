@@ -159,9 +159,9 @@ public class BuildingPlacer : MonoBehaviour {
                                 startBuildPoint = hitPoint;
                             }
                             if (clickerHeld || clickerReleased) {
-                                // Reset to 1 so that a release without a wall line falls through
+                                // Reset to 0 so that a release without a wall line falls through
                                 // to single placement below.
-                                increments = 1;
+                                increments = 0;
 
                                 //Player is lining out something like walls, generate a line
                                 float distanceBetweenPoints = Vector3.Distance(startBuildPoint,hitPoint);
@@ -245,9 +245,9 @@ public class BuildingPlacer : MonoBehaviour {
                                 for (int j = 0; j < 10; j++) {
                                     wallHoverTransform[j].gameObject.SetActive(false);
                                 }
-                                // Single placement happens only when no multi-segment line was
+                                // Single placement happens only when no wall line was
                                 // drawn.
-                                if (increments == 1) {
+                                if (increments == 0) {
                                     OnReleasedClicker(hitPoint, cameraPosition);
                                 }
                             }
