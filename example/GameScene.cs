@@ -214,7 +214,7 @@ public static partial class SceneBuilder
         Add<FireController>(go);
         if (produces != null)
         {
-            Add<UnitSpawner>(go).Set("spawnInterval", 10f).Set("resourceController", ResourceController).unitPrefab = produces;
+            Add<UnitSpawner>(go).Set("spawnInterval", 10f).Set("maxUnitsToSpawn", 5).Set("resourceController", ResourceController).unitPrefab = produces;
         }
         var preview = new GameObject(name + " Preview");
         Add<MeshRenderer>(preview);

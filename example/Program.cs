@@ -14,6 +14,7 @@ public static class Program
     public static int Main()
     {
         SceneBuilder.RegisterAll();
+        Host.RealTime = true;
         Host.LoadScene(SceneBuilder.MainMenu);
         Host.Frame(FrameTime);
         Run(Console.In, Console.Out);
@@ -63,6 +64,8 @@ public static class Program
     {
         output.WriteLine("Scene: " + Host.ActiveSceneName);
         foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
+            if (text.text != "") output.WriteLine("  " + text.name + ": " + text.text);
+        foreach (var text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
             if (text.text != "") output.WriteLine("  " + text.name + ": " + text.text);
         var buttons = UnityEngine.Object.FindObjectsOfType<Button>().Select(b => "[" + b.name + "]").ToArray();
         if (buttons.Length > 0) output.WriteLine("  Buttons: " + string.Join(" ", buttons));

@@ -87,9 +87,20 @@ namespace UnityEngine
             destroyQueue.Clear();
         }
 
+        /// <summary>When set, frames keep to the wall clock as a player's do; otherwise they run as fast as they can.</summary>
+        public static bool RealTime { get; set; }
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static double due;
+
         /// <summary>One frame of dt seconds (scaled by Time.timeScale).</summary>
         public static void Frame(float dt)
         {
+            if (RealTime)
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                due = Math.Max(due + dt, now);
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(due - now));
+            }
             Time.Advance(dt);
             RunStarts();
             Physics.Step();
@@ -113,6 +124,10 @@ namespace UnityEngine
             float end = Time.unscaledTime + seconds;
             while (Time.unscaledTime < end - 1e-4f && !QuitRequested) Frame(Mathf.Min(dt, end - Time.unscaledTime));
         }
+
+        /// <summary>The player losing or gaining focus, or being paused and resumed: the messages Unity sends.</summary>
+        public static void Focus(bool focus) { foreach (var mb in Live()) Message(mb, "OnApplicationFocus", focus); }
+        public static void Pause(bool paused) { foreach (var mb in Live()) Message(mb, "OnApplicationPause", paused); }
 
         /// <summary>What Unity does on quit: OnApplicationQuit, then every object destroyed.</summary>
         public static void Quit()
