@@ -36,19 +36,6 @@ namespace UnityEngine
         internal override void Detached() { all.Remove(this); }
 
         public Bounds bounds { get { lock (Physics.sync) { Refresh(); return empty ? new Bounds(transform.position, Vector3.zero) : new Bounds((min + max) * 0.5f, max - min); } } }
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = new RaycastHit();
-            if (ray.direction == Vector3.zero || maxDistance < 0) return false;
-            lock (Physics.sync)
-            {
-                Refresh();
-                if (empty || !Cast(ray.origin, ray.direction, 0, maxDistance, ref hitInfo)) return false;
-            }
-            hitInfo.collider = this;
-            return true;
-        }
-        public Vector3 ClosestPoint(Vector3 position) { lock (Physics.sync) { Refresh(); return Closest(position); } }
 
         // World cache, rebuilt when the transform (or the shape's own data) changes.
         internal Vector3 min, max;
@@ -68,7 +55,6 @@ namespace UnityEngine
         /// <summary>First contact of a sphere of radius r (0: a ray) moving along unit d, within maxT; origin-inside shapes are skipped.</summary>
         internal virtual bool Cast(Vector3 o, Vector3 d, float r, float maxT, ref RaycastHit hit) { return false; }
         internal virtual bool Overlaps(Vector3 bmin, Vector3 bmax) { return Physics.Aabb(min, max, bmin, bmax); }
-        internal virtual Vector3 Closest(Vector3 p) { return Vector3.Min(Vector3.Max(p, min), max); }
 
         // Oriented box, used by BoxCollider and CapsuleCollider.
         Vector3 bc, bh; Quaternion bq, bqi;
@@ -103,12 +89,6 @@ namespace UnityEngine
             hit.distance = tIn; hit.normal = n; hit.point = o + d * tIn - n * r;
             return true;
         }
-        internal Vector3 ClosestBox(Vector3 p)
-        {
-            Vector3 l = bqi * (p - bc);
-            l = Vector3.Min(Vector3.Max(l, -bh), bh);
-            return bq * l + bc;
-        }
     }
 
     public class BoxCollider : Collider
@@ -119,7 +99,6 @@ namespace UnityEngine
         internal override bool Changed() { return !Physics.Same(center, builtCenter) || !Physics.Same(size, builtSize); }
         internal override void Build(Transform t) { builtCenter = center; builtSize = size; BuildBox(t, center, size); }
         internal override bool Cast(Vector3 o, Vector3 d, float r, float maxT, ref RaycastHit hit) { return CastBox(o, d, r, maxT, ref hit); }
-        internal override Vector3 Closest(Vector3 p) { return ClosestBox(p); }
     }
 
     public class SphereCollider : Collider
@@ -150,11 +129,6 @@ namespace UnityEngine
             hit.distance = t; hit.normal = n; hit.point = wc + n * wr;
             return true;
         }
-        internal override Vector3 Closest(Vector3 p)
-        {
-            Vector3 v = p - wc;
-            return v.sqrMagnitude <= wr * wr ? p : wc + v.normalized * wr;
-        }
     }
 
     /// <summary>Treated as a box of radius*2 by height by radius*2 along its direction axis.</summary>
@@ -174,7 +148,6 @@ namespace UnityEngine
             BuildBox(t, center, size);
         }
         internal override bool Cast(Vector3 o, Vector3 d, float r, float maxT, ref RaycastHit hit) { return CastBox(o, d, r, maxT, ref hit); }
-        internal override Vector3 Closest(Vector3 p) { return ClosestBox(p); }
     }
 
     /// <summary>Its sharedMesh's triangles in world space (both faces), binned in a grid over world XZ.</summary>
@@ -370,13 +343,6 @@ namespace UnityEngine
             return false;
         }
 
-        internal override Vector3 Closest(Vector3 p)
-        {
-            Vector3 o = new Vector3(p.x, max.y + 1, p.z);
-            float t; int k;
-            if (p.x >= min.x && p.x <= max.x && p.z >= min.z && p.z <= max.z && RayMesh(o, Vector3.down, float.PositiveInfinity, out t, out k)) return o + Vector3.down * t;
-            return base.Closest(p);
-        }
     }
 
     public class Rigidbody : Component
@@ -422,41 +388,6 @@ namespace UnityEngine
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers); }
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo, maxDistance, layerMask); }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            var hits = new List<RaycastHit>();
-            Vector3 d = direction.normalized;
-            if (d == Vector3.zero || maxDistance < 0) return hits.ToArray();
-            lock (sync)
-                foreach (var c in all)
-                {
-                    if (!Usable(c, layerMask, queriesHitTriggers)) continue;
-                    c.Refresh();
-                    float t0 = 0, t1 = maxDistance;
-                    if (c.empty || !Slab(origin, d, c.min, c.max, ref t0, ref t1) || !Live(c)) continue;
-                    var h = new RaycastHit();
-                    if (c.Cast(origin, d, 0, maxDistance, ref h)) { h.collider = c; hits.Add(h); }
-                }
-            return hits.ToArray();
-        }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask); }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-        {
-            var found = new List<Collider>();
-            var e = Vector3.one * radius;
-            lock (sync)
-                foreach (var c in all)
-                {
-                    if (!Usable(c, layerMask, queriesHitTriggers)) continue;
-                    c.Refresh();
-                    if (c.empty || !Aabb(c.min, c.max, position - e, position + e) || !Live(c)) continue;
-                    if (c is MeshCollider ? c.Overlaps(position - e, position + e) : (c.Closest(position) - position).sqrMagnitude <= radius * radius) found.Add(c);
-                }
-            return found.ToArray();
-        }
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) { return OverlapSphere(position, radius, layerMask).Length > 0; }
 
         static List<Collider> all { get { return Collider.all; } }
 
