@@ -39,12 +39,9 @@ public class UnitTests : GameTest
 
     static bool Until(Func<bool> done, float seconds, bool realTime = false)
     {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        for (float t = 0; t < seconds && !done(); t += 0.05f)
-        {
-            Frame();
-            if (realTime) System.Threading.Thread.Sleep(Math.Max(0, (int)(t * 1000 - clock.ElapsedMilliseconds)));
-        }
+        Host.RealTime = realTime;
+        for (float t = 0; t < seconds && !done(); t += 0.05f) Frame();
+        Host.RealTime = false;
         return done();
     }
 

@@ -146,6 +146,7 @@ namespace UnityEngine
             pendingScene = null;
             ActiveSceneName = "";
             QuitRequested = false;
+            RealTime = false;
             PlayerPrefs.DeleteAll();
             Time.Reset();
             Input.Reset();
