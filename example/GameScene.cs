@@ -28,9 +28,9 @@ public static partial class SceneBuilder
         Host.RegisterScene(BakedMap, () => BuildGame(false));
     }
 
-    static GameObject Prefab(string name, int layer = 0, params System.Type[] components)
+    static GameObject Prefab(string name, int layer = 0)
     {
-        var go = new GameObject(name, components);
+        var go = new GameObject(name);
         go.layer = layer;
         go.AddComponent<MeshRenderer>();
         Resources.Register(name, go);
