@@ -260,6 +260,7 @@ public static partial class SceneBuilder
         // The PC player's rig and screen.
         var pcRig = Make<StratPlayerCameraRigSetter>("PCCameraRig");
         pcRig.teamType = StratPlayer.TeamType.PC;
+        Add<CameraControllerPC>(pcRig.gameObject);
         var pcCameraObject = Child(pcRig.transform, "PCCamera");
         pcCameraObject.tag = "MainCameraPC";
         pcCameraObject.transform.localPosition = new Vector3(0, 20, -12);
@@ -271,6 +272,7 @@ public static partial class SceneBuilder
         pcPlacer.pointer = pcPointer;
         pcPlacer.resourceController = rc;
         var pcSelector = Make<PCUnitSelector>("PCUnitSelector");
+        pcSelector.pointer = pcPointer;
         pcPlacer.unitSelector = pcSelector;
         var pcUI = Canvas("PCPlayerUI");
         var coins = Label(pcUI.transform, "PCCoins");
@@ -303,6 +305,8 @@ public static partial class SceneBuilder
         vrPlacer.pointer = vrPointer;
         vrPlacer.resourceController = rc;
         var vrSelector = Make<VRUnitSelector>("VRUnitSelector");
+        vrSelector.vrController = controller;
+        vrSelector.pointer = vrPointer;
         vrPlacer.unitSelector = vrSelector;
         var wheel = Child(hand.transform, "BuildingWheel");
         Child(wheel.transform, "Select");

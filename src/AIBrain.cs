@@ -75,19 +75,18 @@ public class AIBrain : MonoBehaviour {
     
     public GameObject GetNthNearestUncapturedBase(Team team, Vector3 position, int n) {
         PriorityQueue queue = new PriorityQueue();
-        float nearestDistance = float.MaxValue;
         for (int i = 0; i < Flags.Length; i++) {
             FlagController flagController = Flags[i].GetComponent<FlagController>();
             float distance = Vector3.Distance(Flags[i].transform.position, position);
-            queue.Enqueue(Flags[i], -distance);
-            if (distance < nearestDistance) {
-                if (flagController.GetComponent<Team>().Equals(team) == false || flagController.captured < flagController.capturedMax) {
-                    nearestDistance = distance;
-                }
+            if (flagController.GetComponent<Team>().Equals(team) == false || flagController.captured < flagController.capturedMax) {
+                queue.Enqueue(Flags[i], -distance);
             }
             
         }
 
+        if (n >= queue.Count) {
+            return null;
+        }
         for (int i = 0; i < n; i++) {
             queue.Dequeue();
         }

@@ -1,8 +1,19 @@
 using UnityEngine;
 
 /// <summary>
-/// The PC camera rig's controller; only its type is used (VRViewToggler's reference).
+/// Moves the PC camera rig across the map with the arrow keys.
 /// </summary>
 public class CameraControllerPC : MonoBehaviour
 {
+    public float speed = 20f;
+
+    void Update()
+    {
+        Vector3 direction = Vector3.zero;
+        if (Input.GetKey(KeyCode.LeftArrow)) { direction.x -= 1; }
+        if (Input.GetKey(KeyCode.RightArrow)) { direction.x += 1; }
+        if (Input.GetKey(KeyCode.DownArrow)) { direction.z -= 1; }
+        if (Input.GetKey(KeyCode.UpArrow)) { direction.z += 1; }
+        transform.position += direction * speed * Time.deltaTime;
+    }
 }

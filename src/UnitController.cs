@@ -11,6 +11,9 @@ public class UnitController : MonoBehaviour
     public PhotonView photonView;
     NavMeshAgentCustom navMeshAgentCustom;
     DudDetector dudDetector;
+    // AI sides' units ask their brain for orders this often, in seconds.
+    const float aiOrderInterval = 3f;
+    float aiOrderTimer;
 
     /// <summary>
     /// True from Target until the path's end is reached.
@@ -31,11 +34,64 @@ public class UnitController : MonoBehaviour
         // NavMeshAgentCustom.Awake replaces its event, so subscribe here.
         navMeshAgentCustom.onReachedTarget.AddListener(OnReachedTarget);
         dudDetector = new DudDetector(this);
+        aiOrderTimer = Random.value * aiOrderInterval;
+        if (isWaterUnit && transport != null && IsAIUnitOnMaster())
+        {
+            team.teamID.aiBrain.AddBoat(transform);
+        }
     }
 
     void Update()
     {
         dudDetector.DetectDud();
+        if (IsAIUnitOnMaster())
+        {
+            aiOrderTimer -= Time.deltaTime;
+            if (aiOrderTimer <= 0f)
+            {
+                aiOrderTimer = aiOrderInterval;
+                TakeAIOrder();
+            }
+        }
+    }
+
+    bool IsAIUnitOnMaster()
+    {
+        return team.teamID != null && team.teamID.isAIPlayer && NetworkSync.IsMasterClient;
+    }
+
+    /// <summary>
+    /// An idle land unit heads for the nearest flag its side doesn't fully hold while its brain
+    /// attacks. Across water it asks for a dock near itself until its side has a boat, then boards
+    /// the nearest one.
+    /// </summary>
+    void TakeAIOrder()
+    {
+        AIBrain brain = team.teamID.aiBrain;
+        if (HasTarget || isWaterUnit || brain.aiState != AIBrain.AIState.Attacking)
+        {
+            return;
+        }
+        GameObject flag = brain.GetNthNearestUncapturedBase(team, transform.position, 0);
+        if (flag == null)
+        {
+            return;
+        }
+        Vector3 target = flag.transform.position;
+        if (MapUtils.IsLandPath(transform.position, target))
+        {
+            Target(target, 0, false, 0, 0);
+            return;
+        }
+        Transform boat = brain.NearestBoat(transform.position);
+        if (boat == null)
+        {
+            brain.RequestDock(transform.position);
+        }
+        else
+        {
+            GetComponent<UnitTransportInteraction>().TargetEnterVehicle(boat.GetComponent<Transport>(), target);
+        }
     }
 
     void OnReachedTarget()

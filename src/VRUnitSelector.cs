@@ -1,9 +1,39 @@
 using UnityEngine;
 
 /// <summary>
-/// The VR side's unit selector; StratPlayerList sets its side.
+/// The VR side's unit selector; StratPlayerList sets its side. While the wheel is on "Select", a
+/// trigger press and release over own units selects them; over anything else it sends the
+/// selection there.
 /// </summary>
 public class VRUnitSelector : UnitSelector
 {
     public StratPlayer stratPlayer;
+    public VRController vrController;
+    public Pointer pointer;
+
+    Vector3 pressPoint;
+
+    void Update()
+    {
+        if (stratPlayer == null || pointer.hitInfo.transform == null)
+        {
+            return;
+        }
+        if (vrController.GetTriggerDown())
+        {
+            pressPoint = pointer.hitInfo.point;
+        }
+        if (vrController.GetTriggerUp())
+        {
+            System.Collections.Generic.List<UnitController> units = UnitsBetween(stratPlayer, pressPoint, pointer.hitInfo.point);
+            if (units.Count > 0)
+            {
+                selectedUnits = units;
+            }
+            else
+            {
+                SendSelection(stratPlayer, pointer.hitInfo);
+            }
+        }
+    }
 }

@@ -112,7 +112,7 @@ public class AITests : GameTest
     }
 
     [Fact]
-    public void NthNearestUncapturedBaseCountsFlagsByDistanceCapturedOrNot()
+    public void NthNearestUncapturedBaseSkipsFlagsTheSideFullyHoldsNoneWhenTooFew()
     {
         Play(SceneBuilder.FlatMap, 1);
         var ai = Side(true);
@@ -122,9 +122,10 @@ public class AITests : GameTest
         var nearest = flags[0].GetComponent<FlagController>();
         Until(() => nearest.captured >= nearest.capturedMax, 10);
         var team = unit.GetComponent<Team>();
-        for (int n = 0; n < 3; n++) Assert.Same(flags[n], ai.aiBrain.GetNthNearestUncapturedBase(team, p, n));
-        Assert.Null(ai.aiBrain.GetNthNearestUncapturedBase(team, p, flags.Length));
-        Assert.True(Logged("Queue is empty"));
+        var open = flags.Select(f => f.GetComponent<FlagController>()).Where(f => f.team.teamID != ai || f.captured < f.capturedMax).Select(f => f.gameObject).ToArray();
+        Assert.DoesNotContain(flags[0], open);
+        for (int n = 0; n < 3; n++) Assert.Same(open[n], ai.aiBrain.GetNthNearestUncapturedBase(team, p, n));
+        Assert.Null(ai.aiBrain.GetNthNearestUncapturedBase(team, p, open.Length));
     }
 
     [Fact]
