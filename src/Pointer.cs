@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Casts a ray along this object's forward each frame. On a hit it stores the hit and moves
-/// hitDot there; on a miss the last hit is kept.
+/// hitDot there; on a miss it holds no hit (hitInfo.transform is null).
 /// </summary>
 public class Pointer : MonoBehaviour
 {
@@ -14,12 +14,10 @@ public class Pointer : MonoBehaviour
 
     void Update()
     {
-        RaycastHit hit;
-        if (Physics.Raycast(transform.position, transform.forward, out hit, maxDistance, layerMask))
+        if (Physics.Raycast(transform.position, transform.forward, out hitInfo, maxDistance, layerMask))
         {
-            hitInfo = hit;
             hitInfoInitialized = true;
-            hitDot.position = hit.point;
+            hitDot.position = hitInfo.point;
         }
     }
 }

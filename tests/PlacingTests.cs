@@ -83,6 +83,8 @@ public class PlacingTests : GameTest
         Assert.Equal("Blocked", Try(0, In(p, 1, 0)));
         p.coins = 1000;
         Assert.Equal("This building must be on the coast", Try(7, In(p, 1, 0)));
+        Find<PCBuildingPlacer>().SetPlacingBuilding(3); Aim(In(p, 3, 2));
+        Input.SetMousePosition(new Vector3(960, 5000)); F(); Click(); // the sky: no hit
         Assert.Equal((1000, 0), (p.coins, Object.FindObjectsOfType<BuildingConstruction>().Length));
 
         var shore = V(100.4f, 0);
