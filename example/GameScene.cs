@@ -286,6 +286,7 @@ public static partial class SceneBuilder
         vrRig.teamType = StratPlayer.TeamType.VR;
         vrRig.transform.position = new Vector3(0, 1, 0); // standing on the baked ground
         Add<VRPlatformSwitcher>(vrRig.gameObject).platform = VRPlatformSwitcher.Platform.OVR;
+        Add<CameraVerticalPositionSetter>(vrRig.gameObject); // keeps the rig on the tile maps' ground
         var vrCamera = Child(vrRig.transform, "CenterEyeAnchor");
         vrCamera.tag = "MainCameraVR";
         vrCamera.transform.localPosition = new Vector3(0, 1.6f, 0);

@@ -94,6 +94,8 @@ public class SidesTests : GameTest
         foreach (var s in spawns.Where(s => s.team.teamID.cameraRig != null)) FlatNear(s.transform.position, s.team.teamID.cameraRig.position);
         Host.Run(4.6f);
         Assert.Empty(Object.FindObjectsOfType<UnitController>());
+        var vrRig = Find<Transform>("VRCameraRig").position;
+        Assert.Equal(MapUtils.LandAtPosition(vrRig).y, vrRig.y, 2); // on the ground under it
         Host.Run(0.3f);
         foreach (var s in spawns)
         {
