@@ -11,7 +11,7 @@ public static partial class SceneBuilder
     /// <summary>The shared asset of the game's state, as the project's ResourceController asset.</summary>
     public static ResourceControllerScriptableObject ResourceController { get; private set; }
 
-    public static Transform TilePrefab, FlagPrefab, TreePrefab, UnitPrefab, BoatPrefab, ProjectilePrefab, ExplosionPrefab,
+    public static Transform TilePrefab, FlatTilePrefab, FlagPrefab, TreePrefab, UnitPrefab, BoatPrefab, ProjectilePrefab, ExplosionPrefab,
         StratPlayerPrefab, SpawnPointPrefab, AvatarPrefab, FogPrefab, FloatingTextPrefab, ButtonPrefab, LabelPrefab;
     public static BuildingPlacerStorage.Building[] Buildings;
 
@@ -23,7 +23,7 @@ public static partial class SceneBuilder
         ResourceController.teamMaterial = System.Array.ConvertAll(new[] { Color.blue, Color.red, Color.yellow, Color.green, Color.magenta, Color.cyan, Color.gray },
             c => new Material(Shader.Find("Standard")) { color = c });
         using (Host.Assets()) MakePrefabs();
-        Host.RegisterScene(FlatMap, () => BuildGame(true));
+        Host.RegisterScene(FlatMap, () => BuildGame(true, true));
         Host.RegisterScene(ProceduralMap, () => BuildGame(true));
         Host.RegisterScene(BakedMap, () => BuildGame(false));
     }
@@ -128,6 +128,9 @@ public static partial class SceneBuilder
         water.center = new Vector3(0, 0, -0.1f);
         Add<MapGenerator>(tile).Set("ocean", ocean.transform).Set("resourceController", ResourceController);
         TilePrefab = tile.transform;
+        // The flat map's tile: no noise, level land that falls away only at the coasts.
+        FlatTilePrefab = Object.Instantiate(TilePrefab).GetComponent<MapGenerator>().Set("perlinScalar", 0f).transform;
+        FlatTilePrefab.name = "FlatTile";
 
         var fog = Prefab("Fog");
         Grid(fog, "FogBucketGrid");
@@ -227,7 +230,7 @@ public static partial class SceneBuilder
     static T Make<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
 
     /// <summary>One game scene: the tile map generated at start, or the baked map's plain ground.</summary>
-    static void BuildGame(bool tileMap)
+    static void BuildGame(bool tileMap, bool flat = false)
     {
         var rc = ResourceController;
         // Created first, so their Start runs first: the resource controller finds the scene's
@@ -357,7 +360,7 @@ public static partial class SceneBuilder
             var tiles = Make<MapGeneratorTileSpawner>("MapGeneratorTileSpawner");
             Add<PhotonView>(tiles.gameObject);
             tiles.resourceController = rc;
-            tiles.Set("tile", TilePrefab).Set("stratPlayerList", players);
+            tiles.Set("tile", flat ? FlatTilePrefab : TilePrefab).Set("stratPlayerList", players);
             spawnPoints.tileSpawner = tiles;
         }
         else

@@ -40,6 +40,10 @@ public class TerrainTests : GameTest
         Assert.Contains("PC Player: coins 250", text.ToString());
         Assert.DoesNotContain("No button", text.ToString());
         Assert.Equal(9, Tiles().Length);
+        Host.LoadScene(SceneBuilder.FlatMap);
+        Host.Frame(0.05f);
+        var ys = Tiles().SelectMany(World).Where(p => Mathf.Abs(p.x) < 88 && Mathf.Abs(p.z) < 88).Select(p => p.y).ToArray();
+        Assert.True(ys.Max() - ys.Min() < 0.01f && Tiles().SelectMany(World).Min(p => p.y) < 0); // level inland, sea at the coasts
     }
 
     [Fact]
