@@ -263,9 +263,10 @@ public class StratPlayer : MonoBehaviour
     void Start()
     {
         // Registers in the scene list before the unit list exists, so the population label is
-        // first updated here with zero units.
+        // first updated here with zero units; the coins label shows the starting coins.
         stratPlayerList.players.Add(this);
         units = new List<Transform>();
+        UpdateCoinsLabel();
         buildings = new List<Transform>();
 
         aiBrain = GetComponent<AIBrain>();

@@ -128,11 +128,11 @@ public class SidesTests : GameTest
     [Fact]
     public void CoinsStartAt250AndLabelsShowCoinsAndPopulation()
     {
-        var list = Play(SceneBuilder.BakedMap, true, false, true);
+        var list = Play(SceneBuilder.BakedMap, true, true, true);
         StratPlayer pc = Side(list, StratPlayer.TeamType.PC), ai = Side(list, StratPlayer.TeamType.AI);
         var coins = Find<Text>("PCCoins");
         var population = Find<Text>("PCPopulation");
-        Assert.Equal(250, pc.coins);
+        Assert.Equal((250, "250", "250"), (pc.coins, coins.text, Find<TextMesh>("VRCoins").text));
         Assert.Equal("0 / 50", population.text);
         Host.Run(5.3f);
         Assert.Equal("0 / 50", population.text);
