@@ -333,6 +333,7 @@ public static partial class SceneBuilder
 
         spawner.resourceController = rc;
         spawner.pcPopulationLabel = population;
+        spawner.vrPopulationLabel = Label(vrUI.transform, "VRPopulation");
         spawner.PCCoinsText = coins;
         spawner.OVRCoinsTextMesh = vrCoins;
         spawner.gameOverScreenPC = gameOverPC;
