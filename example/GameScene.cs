@@ -183,6 +183,10 @@ public static partial class SceneBuilder
         };
         Buildings[1].lineDraw = true;
         Buildings[7].mustBeOnCoast = true;
+        // Boats come out on the dock's water side: its local -x, which DirectionToWaterAtPoint turns to the water.
+        var dockSpawn = Child(Buildings[7].prefab, "BoatSpawnPoint").transform;
+        dockSpawn.localPosition = new Vector3(-3, 0, 0);
+        Buildings[7].prefab.GetComponent<UnitSpawner>().spawnPoint = dockSpawn;
         var turretAttack = Add<Attack>(Buildings[2].prefab.gameObject);
         turretAttack.projectilePrefab = ProjectilePrefab;
         turretAttack.range = 8;
