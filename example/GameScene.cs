@@ -379,6 +379,9 @@ public static partial class SceneBuilder
             ocean.layer = LayerMask.NameToLayer("Water");
             Add<BoxCollider>(ocean).size = new Vector3(240, 0.2f, 240);
             ocean.transform.position = new Vector3(0, -0.1f, 0);
+            // The baked map's own flags; the resource controller finds them as the scene wakes.
+            foreach (var at in new[] { Vector3.zero, new Vector3(50, 0, 50), new Vector3(-50, 0, 50), new Vector3(50, 0, -50), new Vector3(-50, 0, -50) })
+                Object.Instantiate(FlagPrefab, at + Vector3.up, Quaternion.identity);
             Make<MapGeneratorBaked>("MapGeneratorBaked").Set("spawnPointGenerator", spawnPoints);
         }
 
