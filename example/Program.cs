@@ -35,8 +35,8 @@ public static class Program
             {
                 case "press": Press(rest, output); break;
                 case "mouse": Input.SetMousePosition(new Vector3(F(words[1]), F(words[2]), 0)); break;
-                case "keydown": Input.SetKey(Key(words[1]), true); break;
-                case "keyup": Input.SetKey(Key(words[1]), false); break;
+                case "keydown": Key(words[1], true, output); break;
+                case "keyup": Key(words[1], false, output); break;
                 case "mousedown": Input.SetMouseButton(words.Length > 1 ? int.Parse(words[1]) : 0, true); break;
                 case "mouseup": Input.SetMouseButton(words.Length > 1 ? int.Parse(words[1]) : 0, false); break;
                 case "axis": Input.SetAxis(words[1], F(words[2])); break;
@@ -49,7 +49,13 @@ public static class Program
     }
 
     static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
-    static KeyCode Key(string s) { return (KeyCode)Enum.Parse(typeof(KeyCode), s, true); }
+
+    static void Key(string name, bool down, TextWriter output)
+    {
+        KeyCode key;
+        if (Enum.TryParse(name, true, out key)) Input.SetKey(key, down);
+        else output.WriteLine("Unknown key: " + name);
+    }
 
     static void Press(string name, TextWriter output)
     {
