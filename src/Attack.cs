@@ -10,7 +10,6 @@ public class Attack : MonoBehaviour
     public float range = 6f;
     public float damage = 10f;
     public Transform projectilePrefab;
-    public Transform firePoint;
 
     Team team;
     Health health;
@@ -72,8 +71,7 @@ public class Attack : MonoBehaviour
 
     void Fire(Vector3 targetPosition)
     {
-        Vector3 firePosition = firePoint != null ? firePoint.position : transform.position + Vector3.up;
-        Transform projectileTransform = Instantiate(projectilePrefab, firePosition, Quaternion.identity);
+        Transform projectileTransform = Instantiate(projectilePrefab, transform.position + Vector3.up, Quaternion.identity);
         Projectile projectile = projectileTransform.GetComponent<Projectile>();
         projectile.SetTeam(team.teamID);
         projectile.damage = damage;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public static class VR
 {
-    public enum Platform { OculusGo, Quest, Rift, Vive, None }
+    public enum Platform { OculusGo, None }
 
     /// <summary>
     /// Reads the PlayerPrefs string "vrPlatform"; a missing or unknown name gives None.
