@@ -11,7 +11,7 @@ public static partial class SceneBuilder
     /// <summary>The shared asset of the game's state, as the project's ResourceController asset.</summary>
     public static ResourceControllerScriptableObject ResourceController { get; private set; }
 
-    public static Transform TilePrefab, FlagPrefab, TreePrefab, UnitPrefab, BoatPrefab, ProjectilePrefab, ExplosionPrefab,
+    public static Transform TilePrefab, FlatTilePrefab, FlagPrefab, TreePrefab, UnitPrefab, BoatPrefab, ProjectilePrefab, ExplosionPrefab,
         StratPlayerPrefab, SpawnPointPrefab, AvatarPrefab, FogPrefab, FloatingTextPrefab, ButtonPrefab, LabelPrefab;
     public static BuildingPlacerStorage.Building[] Buildings;
 
@@ -23,7 +23,7 @@ public static partial class SceneBuilder
         ResourceController.teamMaterial = System.Array.ConvertAll(new[] { Color.blue, Color.red, Color.yellow, Color.green, Color.magenta, Color.cyan, Color.gray },
             c => new Material(Shader.Find("Standard")) { color = c });
         using (Host.Assets()) MakePrefabs();
-        Host.RegisterScene(FlatMap, () => BuildGame(true));
+        Host.RegisterScene(FlatMap, () => BuildGame(true, true));
         Host.RegisterScene(ProceduralMap, () => BuildGame(true));
         Host.RegisterScene(BakedMap, () => BuildGame(false));
     }
@@ -128,6 +128,9 @@ public static partial class SceneBuilder
         water.center = new Vector3(0, 0, -0.1f);
         Add<MapGenerator>(tile).Set("ocean", ocean.transform).Set("resourceController", ResourceController);
         TilePrefab = tile.transform;
+        // The flat map's tile: no noise, level land that falls away only at the coasts.
+        FlatTilePrefab = Object.Instantiate(TilePrefab).GetComponent<MapGenerator>().Set("perlinScalar", 0f).transform;
+        FlatTilePrefab.name = "FlatTile";
 
         var fog = Prefab("Fog");
         Grid(fog, "FogBucketGrid");
@@ -180,6 +183,10 @@ public static partial class SceneBuilder
         };
         Buildings[1].lineDraw = true;
         Buildings[7].mustBeOnCoast = true;
+        // Boats come out on the dock's water side: its local -x, which DirectionToWaterAtPoint turns to the water.
+        var dockSpawn = Child(Buildings[7].prefab, "BoatSpawnPoint").transform;
+        dockSpawn.localPosition = new Vector3(-3, 0, 0);
+        Buildings[7].prefab.GetComponent<UnitSpawner>().spawnPoint = dockSpawn;
         var turretAttack = Add<Attack>(Buildings[2].prefab.gameObject);
         turretAttack.projectilePrefab = ProjectilePrefab;
         turretAttack.range = 8;
@@ -227,7 +234,7 @@ public static partial class SceneBuilder
     static T Make<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
 
     /// <summary>One game scene: the tile map generated at start, or the baked map's plain ground.</summary>
-    static void BuildGame(bool tileMap)
+    static void BuildGame(bool tileMap, bool flat = false)
     {
         var rc = ResourceController;
         // Created first, so their Start runs first: the resource controller finds the scene's
@@ -288,6 +295,7 @@ public static partial class SceneBuilder
         vrRig.teamType = StratPlayer.TeamType.VR;
         vrRig.transform.position = new Vector3(0, 1, 0); // standing on the baked ground
         Add<VRPlatformSwitcher>(vrRig.gameObject).platform = VRPlatformSwitcher.Platform.OVR;
+        Add<CameraVerticalPositionSetter>(vrRig.gameObject); // keeps the rig on the tile maps' ground
         var vrCamera = Child(vrRig.transform, "CenterEyeAnchor");
         vrCamera.tag = "MainCameraVR";
         vrCamera.transform.localPosition = new Vector3(0, 1.6f, 0);
@@ -333,6 +341,7 @@ public static partial class SceneBuilder
 
         spawner.resourceController = rc;
         spawner.pcPopulationLabel = population;
+        spawner.vrPopulationLabel = Label(vrUI.transform, "VRPopulation");
         spawner.PCCoinsText = coins;
         spawner.OVRCoinsTextMesh = vrCoins;
         spawner.gameOverScreenPC = gameOverPC;
@@ -360,7 +369,7 @@ public static partial class SceneBuilder
             var tiles = Make<MapGeneratorTileSpawner>("MapGeneratorTileSpawner");
             Add<PhotonView>(tiles.gameObject);
             tiles.resourceController = rc;
-            tiles.Set("tile", TilePrefab).Set("stratPlayerList", players);
+            tiles.Set("tile", flat ? FlatTilePrefab : TilePrefab).Set("stratPlayerList", players);
             spawnPoints.tileSpawner = tiles;
         }
         else
@@ -374,6 +383,9 @@ public static partial class SceneBuilder
             ocean.layer = LayerMask.NameToLayer("Water");
             Add<BoxCollider>(ocean).size = new Vector3(240, 0.2f, 240);
             ocean.transform.position = new Vector3(0, -0.1f, 0);
+            // The baked map's own flags; the resource controller finds them as the scene wakes.
+            foreach (var at in new[] { Vector3.zero, new Vector3(50, 0, 50), new Vector3(-50, 0, 50), new Vector3(50, 0, -50), new Vector3(-50, 0, -50) })
+                Object.Instantiate(FlagPrefab, at + Vector3.up, Quaternion.identity);
             Make<MapGeneratorBaked>("MapGeneratorBaked").Set("spawnPointGenerator", spawnPoints);
         }
 
