@@ -133,6 +133,7 @@ public class AITests : GameTest
     {
         Play(SceneBuilder.FlatMap, 1);
         var ai = Side(true);
+        Hold(ai);
         var flag = InlandFlag();
         var f = flag.transform.position;
         var blocker = f + new Vector3(-5.5f, 0, 0); // the first corner's spot

@@ -26,6 +26,7 @@ public class BucketGridTests : GameTest
         var players = Object.FindObjectOfType<StratPlayerList>().players;
         pc = players.Single(p => p.teamType == StratPlayer.TeamType.PC);
         ai = players.Single(p => p.teamType == StratPlayer.TeamType.AI);
+        Hold(ai);
     }
 
     static Transform Spawn(Transform prefab, StratPlayer side, float x, float z, float y = 1)

@@ -60,10 +60,11 @@ public class OrdersTests : GameTest
     {
         PlayerPrefs.SetInt("aiPlayerEnabled", 1);
         Host.LoadScene(SceneBuilder.BakedMap);
-        // Past the ocean's edge counts as land: a flag 20 of water south of the ground.
+        // The only flag lies past the ocean's edge, which counts as land: 20 of water south of the ground.
+        foreach (var f in GameObject.FindGameObjectsWithTag("Flag")) f.SetActive(false);
         var flag = Object.Instantiate(SceneBuilder.FlagPrefab, new Vector3(0, 0, -125), Quaternion.identity).GetComponent<FlagController>();
+        SceneBuilder.ResourceController.AddFlag(flag);
         Host.Run(0.5f);
-        SceneBuilder.ResourceController.OnGenerateMapComplete();
         var ai = Side(StratPlayer.TeamType.AI);
         for (float t = 0; t < 150 && flag.team.teamID == null; t += 0.05f) Host.Frame(0.05f);
         Assert.Same(ai, flag.team.teamID);

@@ -22,6 +22,13 @@ public abstract class GameTest : IDisposable
         Host.LoadScene("Test");
     }
 
+    /// <summary>Keeps an AI side's units where the test puts them: its brain defends for good.</summary>
+    protected static void Hold(StratPlayer ai)
+    {
+        ai.aiBrain.CancelInvoke();
+        ai.aiBrain.aiState = AIBrain.AIState.Defending;
+    }
+
     protected static bool Logged(string text)
     {
         lock (Debug.history) return Debug.history.Exists(e => e.Value.Contains(text));

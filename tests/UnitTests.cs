@@ -23,6 +23,7 @@ public class UnitTests : GameTest
         Host.Run(0.5f);
         pc = Side(StratPlayer.TeamType.PC);
         ai = Side(StratPlayer.TeamType.AI);
+        Hold(ai);
     }
 
     static StratPlayer Side(StratPlayer.TeamType t) => RC.stratPlayerList.players.Single(p => p.teamType == t);
