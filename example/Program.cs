@@ -91,8 +91,12 @@ public static class Program
         {
             output.WriteLine("  " + player.Name + ": coins " + player.coins + ", units " + player.units.Count + ", buildings " + player.buildings.Count
                 + ", flags " + flags.Count(f => f.team.teamID == player));
+            var boats = player.units.Where(u => u != null && u.GetComponent<Transport>() != null).ToArray();
+            if (boats.Length > 0) output.WriteLine("    boats " + boats.Length + ", units aboard " + boats.Sum(b => b.GetComponent<Transport>().passengers.Count));
+            if (player.buildings.Count > 0) output.WriteLine("    its buildings: " + string.Join(", ", player.buildings.Where(b => b != null)
+                .GroupBy(b => b.name.Replace("(Clone)", "")).Select(g => g.Key + " " + g.Count())));
             var units = player.units.Where(u => u != null && u.gameObject.activeSelf).Select(u => u.position).ToArray();
-            if (units.Length > 0) output.WriteLine("    its units:" + (Where(units, players) ?? " out of view"));
+            if (units.Length > 0) output.WriteLine("    its units:" + (Where(units, players) ?? OutOfView(units, players)));
         }
         foreach (var flag in flags)
         {
@@ -106,33 +110,55 @@ public static class Program
     /// <summary>
     /// Where points lie for the local players, as the lines that point there: the mouse on the PC
     /// screen and the VR controller's turn (within 30 of it). Several points give the corners of a
-    /// box around them, for a drag. Null when no local player sees them.
+    /// box around those in sight, for a drag. Null when no local player sees any.
     /// </summary>
     static string Where(Vector3[] points, StratPlayer[] players)
     {
-        var ends = points.Length == 1 ? points : new[]
-        {
-            new Vector3(points.Min(p => p.x) - 0.5f, points.Average(p => p.y), points.Min(p => p.z) - 0.5f),
-            new Vector3(points.Max(p => p.x) + 0.5f, points.Average(p => p.y), points.Max(p => p.z) + 0.5f)
-        };
         var where = new List<string>();
         var camera = GameObject.FindWithTag("MainCameraPC");
         if (players.Any(p => p.teamType == StratPlayer.TeamType.PC) && camera != null)
         {
             float tan = Mathf.Tan(camera.GetComponent<Camera>().fieldOfView / 2 * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
-            var pixels = ends.Select(p => Quaternion.Inverse(camera.transform.rotation) * (p - camera.transform.position))
-                .Select(l => new Vector2((l.x / l.z / tan / aspect + 1) * Screen.width / 2, (l.y / l.z / tan + 1) * Screen.height / 2)).ToArray();
-            if (pixels.All(s => s.x >= 0 && s.x < Screen.width && s.y >= 0 && s.y < Screen.height))
-                where.Add("mouse " + string.Join(" to ", pixels.Select(s => Px(s.x) + " " + Px(s.y))));
+            Func<Vector3, Vector2> pixel = p =>
+            {
+                var l = Quaternion.Inverse(camera.transform.rotation) * (p - camera.transform.position);
+                return new Vector2((l.x / l.z / tan / aspect + 1) * Screen.width / 2, (l.y / l.z / tan + 1) * Screen.height / 2);
+            };
+            var seen = points.Where(p => { var s = pixel(p); return s.x >= 0 && s.x < Screen.width && s.y >= 0 && s.y < Screen.height; }).ToArray();
+            if (seen.Length > 0) where.Add("mouse " + string.Join(" to ", Ends(seen).Select(p => Px(pixel(p).x) + " " + Px(pixel(p).y))) + Of(seen, points));
         }
         var hand = GameObject.Find("RightHandAnchor");
-        if (players.Any(p => p.teamType == StratPlayer.TeamType.VR) && hand != null && ends.All(p => Vector3.Distance(p, hand.transform.position) < 30))
+        if (players.Any(p => p.teamType == StratPlayer.TeamType.VR) && hand != null)
         {
-            var turns = ends.Select(p => Quaternion.Inverse(hand.transform.parent.rotation) * (p - hand.transform.position))
+            var seen = points.Where(p => Vector3.Distance(p, hand.transform.position) < 30).ToArray();
+            var turns = Ends(seen).Select(p => Quaternion.Inverse(hand.transform.parent.rotation) * (p - hand.transform.position))
                 .Select(d => Px(Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg) + " " + Px(-Mathf.Atan2(d.y, new Vector2(d.x, d.z).magnitude) * Mathf.Rad2Deg));
-            where.Add("hand " + string.Join(" to ", turns));
+            if (seen.Length > 0) where.Add("hand " + string.Join(" to ", turns) + Of(seen, points));
         }
         return where.Count == 0 ? null : " " + string.Join(", ", where);
+    }
+
+    /// <summary>One point, or the corners of the ground box around several, half a unit wider.</summary>
+    static Vector3[] Ends(Vector3[] points)
+    {
+        if (points.Length < 2) return points;
+        float y = points.Average(p => p.y);
+        return new[]
+        {
+            new Vector3(points.Min(p => p.x) - 0.5f, y, points.Min(p => p.z) - 0.5f),
+            new Vector3(points.Max(p => p.x) + 0.5f, y, points.Max(p => p.z) + 0.5f)
+        };
+    }
+
+    static string Of(Vector3[] seen, Vector3[] points) { return seen.Length < points.Length ? " (" + seen.Length + " of " + points.Length + ")" : ""; }
+
+    /// <summary>How far the PC view must go to reach points it can't see (the arrow keys move it 20 a second).</summary>
+    static string OutOfView(Vector3[] points, StratPlayer[] players)
+    {
+        var rig = GameObject.Find("PCCameraRig");
+        if (rig == null || !players.Any(p => p.teamType == StratPlayer.TeamType.PC)) return " out of view";
+        var d = points.Aggregate(Vector3.zero, (a, b) => a + b) / points.Length - rig.transform.position;
+        return " out of view, " + Px(Mathf.Abs(d.x)) + (d.x < 0 ? " left" : " right") + " and " + Px(Mathf.Abs(d.z)) + (d.z < 0 ? " down" : " up") + " of the PC view";
     }
 
     static string Px(float v) { return Mathf.RoundToInt(v).ToString(CultureInfo.InvariantCulture); }
