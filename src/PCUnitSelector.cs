@@ -11,6 +11,14 @@ public class PCUnitSelector : UnitSelector
     public Pointer pointer;
 
     Vector3 pressPoint;
+    // The right button's press that cancels a picked building turns this selector on: it sends
+    // nothing on that frame.
+    int enabledFrame;
+
+    void OnEnable()
+    {
+        enabledFrame = Time.frameCount;
+    }
 
     void Update()
     {
@@ -26,7 +34,7 @@ public class PCUnitSelector : UnitSelector
         {
             selectedUnits = UnitsBetween(stratPlayer, pressPoint, pointer.hitInfo.point);
         }
-        if (Input.GetMouseButtonDown(1))
+        if (Input.GetMouseButtonDown(1) && Time.frameCount != enabledFrame)
         {
             SendSelection(stratPlayer, pointer.hitInfo);
         }

@@ -30,6 +30,8 @@ public class OrdersTests : GameTest
         var box = Regex.Match(look, @"PC Player: .*\n.*its units: mouse (\d+ \d+) to (\d+ \d+)").Groups;
         string flag = Regex.Match(look, @"Flag of no side, captured 0: mouse (\d+ \d+)").Groups[1].Value;
         Assert.Contains("PCUnitSelector: 10 units selected", Run($"mouse {box[1]}\nmousedown\nmouse {box[2]}\nmouseup\nlook"));
+        Run($"press Hut\nmouse {flag}\nmousedown 1\nmouseup 1"); // cancels the building only
+        Assert.DoesNotContain(Side(StratPlayer.TeamType.PC).units, u => u.GetComponent<UnitController>().HasTarget);
         Assert.Contains("Flag of PC Player, captured 100: mouse " + flag, Run($"mouse {flag}\nmousedown 1\nmouseup 1\nwait 20\nlook"));
     }
 
