@@ -3,7 +3,7 @@ using Photon.Pun;
 
 /// <summary>
 /// On the StratPlayer prefab. Claims a free spawn point for this side, moves the side's camera rig
-/// over it and starts its spawn timer.
+/// onto it and starts its spawn timer.
 /// </summary>
 public class SpawnPlayersStartingUnits : MonoBehaviour
 {
@@ -31,8 +31,8 @@ public class SpawnPlayersStartingUnits : MonoBehaviour
 
         if (stratPlayer.cameraRig != null)
         {
-            Vector3 spawnPosition = spawnTeam.transform.position;
-            stratPlayer.cameraRig.position = new Vector3(spawnPosition.x, stratPlayer.cameraRig.position.y, spawnPosition.z);
+            // Onto the spawn point's ground, so a rig kept on the ground starts there.
+            stratPlayer.cameraRig.position = spawnTeam.transform.position;
         }
 
         if (NetworkSync.PlayingOnline)

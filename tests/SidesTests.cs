@@ -82,6 +82,7 @@ public class SidesTests : GameTest
     {
         var list = Play(Tiles, true, true, true);
         Host.Run(0.3f);
+        Hold(Side(list, StratPlayer.TeamType.AI));
         var points = Object.FindObjectOfType<MapGeneratorTileSpawner>().spawnPoints;
         Assert.Equal(3, points.Count);
         foreach (var p in points)
