@@ -173,6 +173,7 @@ public class AITests : GameTest
         Play(SceneBuilder.FlatMap, 1);
         var ai = Side(true);
         var pc = Side(false);
+        Hold(ai);
         var flag = InlandFlag();
         var f = flag.transform.position;
         var builder = flag.GetComponent<AIFortificationBuilder>();
