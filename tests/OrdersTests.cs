@@ -28,7 +28,9 @@ public class OrdersTests : GameTest
     {
         string look = Start("PC", "ProceduralMap");
         var box = Regex.Match(look, @"PC Player: .*\n.*its units: mouse (\d+ \d+) to (\d+ \d+)").Groups;
-        string flag = Regex.Match(look, @"Flag of no side, captured 0: mouse (\d+ \d+)").Groups[1].Value;
+        var near = Regex.Matches(look, @"Flag of no side, captured 0: mouse (\d+) (\d+)").Cast<Match>() // the nearest to the units
+            .OrderBy(m => Mathf.Abs(int.Parse(m.Groups[1].Value) - 990) + Mathf.Abs(int.Parse(m.Groups[2].Value) - 550)).First().Groups;
+        string flag = near[1] + " " + near[2];
         Assert.Contains("PCUnitSelector: 10 units selected", Run($"mouse {box[1]}\nmousedown\nmouse {box[2]}\nmouseup\nlook"));
         Run($"press Hut\nmouse {flag}\nmousedown 1\nmouseup 1"); // cancels the building only
         Assert.DoesNotContain(Side(StratPlayer.TeamType.PC).units, u => u.GetComponent<UnitController>().HasTarget);
