@@ -86,6 +86,9 @@ public class BuildingPlacer : MonoBehaviour {
             hoverModelPool[i].gameObject.SetActive((placingBuildingIndex == i));
         }
         unitSelector.enabled = (buildingSelected == -1);
+        if (buildingSelected == -1) {
+            HideHoverObjects();
+        }
     }
     //Called by other scripts
     public void HideHoverObjects() {
@@ -108,6 +111,11 @@ public class BuildingPlacer : MonoBehaviour {
                 if (hoverModelPool[i] != null) {
                     hoverModelPool[i].gameObject.SetActive(false);
                 }
+            }
+        }
+        if (wallHoverTransform != null) {
+            for (int i = 0; i < wallHoverTransform.Length; i++) {
+                wallHoverTransform[i].gameObject.SetActive(false);
             }
         }
     }
@@ -191,13 +199,16 @@ public class BuildingPlacer : MonoBehaviour {
                                     string buildingName = buildingStorage.buildings[buildingSelected].prefab.name;
                                     // The cost scales with the number of segments.
                                     int itemCost = buildingStorage.GetBuildingCost(buildingName) * increments;
-                                    // The whole line is checked once, at the drag end point only.
-                                    string reasonCantBuild = GetReasonCantBuild(
-                                       hitPoint,
-                                       buildingName,
-                                       increments,
-                                        buildingStorage.buildings[buildingSelected].radius
-                                       );
+                                    // Every segment's position is checked; the first failure stops the line.
+                                    string reasonCantBuild = "";
+                                    for (int j = 0; j < increments && reasonCantBuild == ""; j++) {
+                                        reasonCantBuild = GetReasonCantBuild(
+                                           new Vector3(xpos + Mathf.Cos(-Mathf.Deg2Rad * rotationOfBlock) * wallWidth * j, Mathf.Lerp(ypos,ypos2,(float)j/10), zpos + Mathf.Sin(-Mathf.Deg2Rad * rotationOfBlock) * wallWidth * j),
+                                           buildingName,
+                                           increments,
+                                            buildingStorage.buildings[buildingSelected].radius
+                                           );
+                                    }
                                         Vector3 floatingTextOffset = new Vector3((startBuildPoint.x + hitPoint.x) / 2,
                                            1,
                                            (startBuildPoint.z + hitPoint.z) / 2);

@@ -113,6 +113,9 @@ public class PlacingTests : GameTest
         Drag(b, b + V(0.8f * dx, 0));
         Assert.Equal(190, p.coins);
         Near(b, Built("Wall").Single(w => Mathf.Abs(w.position.z - b.z) < 0.1f).position);
+        Settle();
+        Drag(b - V(2 * dx, 0), b + V(2 * dx, 0)); // its middle segment would stand on that wall
+        Assert.Equal(("Blocked", 190, 6), (Last().text, p.coins, Built("Wall").Length));
 
         p.coins = 20;
         Drag(b + V(dx, 0), b + V(3.5f * dx, 0));
@@ -192,7 +195,12 @@ public class PlacingTests : GameTest
         var placer = Find<VRBuildingPlacer>();
         System.Func<string[]> shown = () => Texts("WheelLabel").Select(t => t.text).ToArray();
         Assert.Equal(0, wheel.localScale.x);
-        Stick(1);
+        var held = wheel.gameObject.AddComponent<LayerSetter>();
+        Find<BuildingPlacerVRSwiper>().disableWhileSelecting = new MonoBehaviour[] { held };
+        Input.SetAxis("Horizontal", 1); F();
+        Assert.False(held.enabled);
+        Input.SetAxis("Horizontal", 0); F();
+        Assert.True(held.enabled);
         Assert.Equal((0, 1f), (placer.buildingSelected, wheel.localScale.x));
         Assert.Equal(new[] { "Select", "", "Hut", "100" }, shown());
         Stick(-1); Stick(-1);
