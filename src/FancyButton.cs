@@ -21,12 +21,13 @@ public class FancyButton : MonoBehaviour
             cornerPrefab = (GameObject)Resources.Load("ButtonCornerPrefab");
         if (edgePrefab == null)
             edgePrefab = (GameObject)Resources.Load("ButtonEdgePrefab");
-        // Also collects inactive buttons. Every FancyButton in the scene decorates all buttons
-        // again, so decorations stack.
+        // Also collects inactive buttons, but not those of prefab assets, which no scene holds.
+        // Every FancyButton in the scene decorates all buttons again, so decorations stack.
         Button[] buttonComponents = Array.ConvertAll(FindObjectsOfTypeAll(typeof(Button)), item => (Button)item);
         for (int i = 0, n = buttonComponents.Length; i < n; i++)
         {
-            MakeFancy(buttonComponents[i]);
+            if (buttonComponents[i].gameObject.scene.IsValid())
+                MakeFancy(buttonComponents[i]);
         }
     }
     public void MakeFancy(Button button)

@@ -155,10 +155,10 @@ public class SmallScriptTests : GameTest
     }
 
     [Fact]
-    public void LayerSetterAssignsItsMaskValueAndMaskUtilsChecksBits()
+    public void LayerSetterAssignsItsMasksLayerAndMaskUtilsChecksBits()
     {
         LayerSetter s = null;
-        Scene(() => s = Add<LayerSetter>().Set("layerMask", (LayerMask)11));
+        Scene(() => s = Add<LayerSetter>().Set("layerMask", (LayerMask)(1 << 11)));
         Frame(); s.SetLayer(); Assert.Equal(11, s.gameObject.layer);
         int mask = LayerMask.GetMask("Unit", "Building");
         Assert.True(LayerMaskUtils.LayerMaskContainsLayer(mask, s.gameObject.layer));
@@ -257,7 +257,8 @@ public class SmallScriptTests : GameTest
         GameObject corner, edge;
         using (Host.Assets()) { corner = new GameObject("Corner"); edge = new GameObject("Edge"); }
         Resources.Register("ButtonCornerPrefab", corner);
-        RectTransform a = null, b = null;
+        RectTransform a = null, b = null, asset;
+        using (Host.Assets()) asset = Btn();
         Transform s = null;
         Scene(() =>
         {
@@ -274,6 +275,7 @@ public class SmallScriptTests : GameTest
             Assert.Equal(new[] { 300, 300, 200, 200, 300, 300, 200, 200 },
                 kids.Where(k => k.name == "Edge(Clone)").Select(k => Mathf.RoundToInt(k.localScale.y)));
         }
+        Assert.Equal(0, asset.childCount);
         Near(new Vector3(0.5f, 0.25f, 1), s.localScale);
         a.sizeDelta = new Vector2(2, 3); Frame(); Near(new Vector3(2, 3, 1), s.localScale);
     }

@@ -17,6 +17,7 @@ namespace UnityEngine
         internal static int creatingAssets;
         static int deferring;
         static readonly List<GameObject> objects = new List<GameObject>();
+        static readonly List<GameObject> assets = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<GameObject> deferredObjects = new List<GameObject>();
         static readonly List<Component> deferredComponents = new List<Component>();
@@ -141,6 +142,7 @@ namespace UnityEngine
         {
             Quit();
             objects.Clear();
+            assets.Clear();
             behaviours.Clear();
             scenes.Clear();
             pendingScene = null;
@@ -177,7 +179,7 @@ namespace UnityEngine
 
         internal static void Register(GameObject go)
         {
-            if (go.isAsset) return;
+            if (go.isAsset) { assets.Add(go); return; }
             go.sceneHandle = sceneHandle;
             objects.Add(go);
             if (deferring > 0) deferredObjects.Add(go);
@@ -191,10 +193,12 @@ namespace UnityEngine
                 if (asset)
                 {
                     objects.Remove(g);
+                    assets.Add(g);
                     foreach (var mb in g.components.OfType<MonoBehaviour>()) behaviours.Remove(mb);
                 }
                 else
                 {
+                    assets.Remove(g);
                     Register(g);
                     foreach (var c in g.components) ComponentAdded(c);
                 }
@@ -203,10 +207,12 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> SceneObjects() { return objects.Where(g => !g.destroyed).ToArray(); }
 
+        /// <summary>With includeInactive, loaded assets (prefabs) too, as FindObjectsOfTypeAll gives them.</summary>
         internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
         {
-            if (type == typeof(GameObject)) return SceneObjects().Where(g => includeInactive || g.activeInHierarchy).Cast<Object>();
-            return SceneObjects().Where(g => includeInactive || g.activeInHierarchy)
+            var all = includeInactive ? SceneObjects().Concat(assets.Where(g => !g.destroyed).ToArray()) : SceneObjects().Where(g => g.activeInHierarchy);
+            if (type == typeof(GameObject)) return all.Cast<Object>();
+            return all
                 .SelectMany(g => g.components.Where(c => type.IsInstanceOfType(c) && !c.destroyed)).Cast<Object>();
         }
 

@@ -103,7 +103,7 @@ namespace UnityEngine
                 return true;
             }
         }
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(Host.ActiveSceneName, sceneHandle); } }
+        public SceneManagement.Scene scene { get { return isAsset ? default(SceneManagement.Scene) : new SceneManagement.Scene(Host.ActiveSceneName, sceneHandle); } }
 
         public void SetActive(bool value)
         {

@@ -201,6 +201,8 @@ namespace UnityEngine.SceneManagement
         public int handle { get { return _handle; } }
         public bool isLoaded { get { return _name == Host.ActiveSceneName; } }
         public int buildIndex { get { return -1; } }
+        /// <summary>False for a prefab asset's scene, which no scene holds.</summary>
+        public bool IsValid() { return _name != null; }
         public static bool operator ==(Scene a, Scene b) { return a._handle == b._handle; }
         public static bool operator !=(Scene a, Scene b) { return a._handle != b._handle; }
         public override bool Equals(object o) { return o is Scene && (Scene)o == this; }
