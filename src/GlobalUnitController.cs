@@ -62,11 +62,13 @@ public class GlobalUnitController : MonoBehaviour
 
     /// <summary>
     /// New Thread objects are built every time because a stopped thread cannot be started again.
+    /// A thread still running is aborted first, so none is left behind.
     /// </summary>
     void StartThreads()
     {
         for (int i = 0; i < logicalCores; i++)
         {
+            if (thread[i] != null && thread[i].IsAlive) thread[i].Abort();
             int targetIndex = 0;
             targetIndex = i;
             thread[i] = new Thread(() => UnitProcessingThread(targetIndex));
@@ -114,14 +116,14 @@ public class GlobalUnitController : MonoBehaviour
     public int AddUnit(Attack unit)
     {
         int leastPopulatedThread = LeastPopulatedThread(); //the thread to add to is determined by choosing the thread with the fewest current objects in that threads list, if its the same in all, it will add to the first.
-        unitsList[leastPopulatedThread].Add(unit);
+        lock (unitsList[leastPopulatedThread]) unitsList[leastPopulatedThread].Add(unit);
         return leastPopulatedThread;
     }
     public void RemoveUnit(Attack unit, int threadToRemoveFrom) // remove unit from the thread's list if unit is not null
     {
         if(unitsList != null && unitsList[threadToRemoveFrom] != null && unit != null)
         {
-            unitsList[threadToRemoveFrom].Remove(unit);
+            lock (unitsList[threadToRemoveFrom]) unitsList[threadToRemoveFrom].Remove(unit);
         }
     }
 
@@ -145,13 +147,13 @@ public class GlobalUnitController : MonoBehaviour
                     List<Attack> currentList = unitsList[threadID];
                     int listLength = currentList.Count;
                     int currentValue = currentUnit[threadID];
-                    // The count is read once, so the index is checked again in case units were
-                    // removed since then.
-                    if (listLength > 0 && currentList != null && currentValue < currentList.Count)
+                    Attack unit = null;
+                    // The main thread adds and removes units, so the unit is read under the list's lock.
+                    lock (currentList)
                     {
-                        Attack unit = currentList[currentValue];
-                        if (unit != null) unit.SlowUpdate();
+                        if (listLength > 0 && currentList != null && currentValue < currentList.Count) unit = currentList[currentValue];
                     }
+                    if (unit != null) unit.SlowUpdate();
 
                     currentUnit[threadID]++;
                     // Wraps to the first unit after the last one. An empty list keeps the index at

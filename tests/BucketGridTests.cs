@@ -114,6 +114,10 @@ public class BucketGridTests : GameTest
         var threads = Field<Thread[]>(controller, "thread");
         Assert.NotEmpty(threads);
         Assert.All(threads, t => Assert.True(t.IsAlive));
+        var old = threads.ToArray();
+        Host.Focus(true); // regaining focus replaces the workers, and the old ones end
+        Assert.All(old, t => Assert.True(t.Join(2000)));
+        Assert.All(threads, t => Assert.True(t.IsAlive && !old.Contains(t)));
         Host.LoadScene(SceneBuilder.MainMenu);
         Assert.All(threads, t => Assert.True(t.Join(2000)));
     }
