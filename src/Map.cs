@@ -18,7 +18,7 @@ public class Map : MonoBehaviour
         {
             Vector3 origin = new Vector3(halfWidth, 10, 0);
             Vector3 end = new Vector3(halfWidth, 0, 0);
-            if (Physics.Raycast(origin, Vector3.down, 50, ~LayerMask.NameToLayer("Ground")))
+            if (Physics.Raycast(origin, Vector3.down, 50, LayerMask.GetMask("Ground")))
             {
                 Debug.DrawLine(origin, end, Color.green, 100);
             }

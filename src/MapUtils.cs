@@ -127,10 +127,9 @@ public class MapUtils : MonoBehaviour {
                         returnPoint = newPoint;
                     }
                 }
-                // A direction with no land path ends the whole search, so the remaining angles are
-                // skipped.
+                // A direction with no land path goes on to the next angle.
                 if (!found) {
-                    break;
+                    continue;
                 }
             }
             return returnPoint;

@@ -158,6 +158,10 @@ public class TerrainTests : GameTest
         Assert.True(MapUtils.WaterAtPoint(fw) && MapUtils.IsLandPath(L, fw));
         Assert.True(!MapUtils.WaterAtPoint(fl) && MapUtils.IsLandPath(L, fl));
         Assert.True((fl - L).magnitude >= 5);
+        var E = L; // land with water 5 east of it, where the scan's first direction starts
+        while (!MapUtils.WaterAtPoint(E + Vector3.right * 5)) E += Vector3.right;
+        fl = MapUtils.FurthestLandPoint(E);
+        Assert.True(!MapUtils.WaterAtPoint(E) && (fl - E).magnitude >= 5 && !MapUtils.WaterAtPoint(E + (fl - E) / 1.2f));
     }
 
     [Fact]
