@@ -97,7 +97,7 @@ public class NavMeshAgentCustom : MonoBehaviour
             debugPathRenderer.positionCount = path.corners.Count;
             debugPathRenderer.SetPositions(path.corners.ToArray());
         }
-        if(path == null) { 
+        if(path == null || path.corners.Count == 0) { 
             return;
         }
 

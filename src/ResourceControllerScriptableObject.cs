@@ -249,8 +249,8 @@ public class ResourceControllerScriptableObject : ScriptableObject {
 	public void AddUnit(Team team, Transform unit) {
 		if (team.stratPlayer != null) {
 			team.stratPlayer.units.Add(unit);
+			updateUnitsLabel(team);
 		}
-		updateUnitsLabel(team);
 	}
 
 	public void AddBuilding(Team team, Transform building) {

@@ -63,6 +63,9 @@ public class UnitTests : GameTest
         Host.Run(1);
         Near(m, u.transform.position);
         Assert.False(u.HasTarget);
+        u.GetComponent<NavMeshAgentCustom>().SetPath(new NavMeshPathCustom(), "No corners");
+        Frame();
+        Assert.False(Logged("OutOfRange"));
     }
 
     [Fact]
@@ -122,6 +125,8 @@ public class UnitTests : GameTest
         var fire = wall.transform.Find("Fire").gameObject;
         Host.Run(1.5f);
         Assert.True(ai.units.Contains(unit.transform) && pc.buildings.Contains(wall.transform) && wall.health < 150 && !fire.activeSelf);
+        var sideless = new GameObject("Sideless").AddComponent<Team>();
+        RC.AddUnit(sideless, sideless.transform); // no side counts it, and no label changes
         Host.Run(10, 0.1f);
         Assert.False(wall.underConstruction);
         wall.AddHealth(150 - wall.health);
