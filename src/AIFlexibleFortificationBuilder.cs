@@ -114,7 +114,7 @@ public class AIFlexibleFortificationBuilder : MonoBehaviour
                   // Spawn building
                   
 
-                  QueueSpawnUnit(hut, (transform.position + positions[i])/2, Quaternion.identity, Vector3.one, resourceController.buildingPlacerStorage.GetBuildingRadius(turretPrefab.name));
+                  QueueSpawnUnit(hut, (transform.position + positions[i])/2, Quaternion.identity, Vector3.one, resourceController.buildingPlacerStorage.GetBuildingRadius(hut.name));
 
 
                   // ---- WALL CREATION ----

@@ -21,11 +21,11 @@ public class BucketGridDebugger : MonoBehaviour
         float bucketWidth = bucketGrid.bucketWidth;
         float bucketHeight = bucketGrid.bucketHeight;
 
-        for(int i = 0; i < vbuckets; i++) {
+        for(int i = 0; i < hbuckets; i++) {
             Gizmos.DrawLine(transform.position + new Vector3(i*bucketWidth,0,0),transform.position + new Vector3(i*bucketWidth,0,bucketGrid.vbuckets*bucketGrid.bucketHeight));
         }
 
-        for(int i = 0; i < hbuckets; i++) {
+        for(int i = 0; i < vbuckets; i++) {
             Gizmos.DrawLine(transform.position + new Vector3(0,0,i*bucketHeight),transform.position + new Vector3(bucketGrid.hbuckets*bucketGrid.bucketWidth,0,i*bucketHeight));
         }
 

@@ -12,7 +12,7 @@ public class Draw : MonoBehaviour {
     }
 
     /// <summary>
-    /// Each call creates a new object and material; the object is destroyed after duration seconds.
+    /// Each call creates a new object and material; both are destroyed after duration seconds.
     /// </summary>
     public void Line(Vector3 start, Vector3 end, Color color, float duration = 0.2f) {
         GameObject myLine = new GameObject();
@@ -26,6 +26,7 @@ public class Draw : MonoBehaviour {
         lr.SetPosition(0, start);
         lr.SetPosition(1, end);
         GameObject.Destroy(myLine, duration);
+        GameObject.Destroy(lr.material, duration);
     }
 
     /// <summary>

@@ -133,7 +133,7 @@ public class UnitTransportInteraction : MonoBehaviour
     void SetTargetVehicleToEnter(Transport vehicle)
     {
 
-        if (transportToEnter != null)
+        if (transportToEnter != null && transportToEnter != vehicle)
         {
             transportToEnter.RemoveReservation(transform);
         }
