@@ -120,12 +120,11 @@ public class BuildingPlacerVRSwiper : MonoBehaviour {
         float desiredBuildingRotation = 360f/buildingsCount*optionSelected;
         buildingRotation = Mathf.LerpAngle(buildingRotation, desiredBuildingRotation, 0.51f);
 
-        // Components in disableWhileSelecting are re-enabled only on the frame swiping stops.
+        // Components in disableWhileSelecting are disabled on the frame swiping starts and
+        // re-enabled on the frame it stops.
         if(swipingNow != swipingPrev) {
-            if(!swipingNow) {
-                for(int i = 0, count = disableWhileSelecting.Length; i < count; i++) {
-                    disableWhileSelecting[i].enabled = true;
-                }
+            for(int i = 0, count = disableWhileSelecting.Length; i < count; i++) {
+                disableWhileSelecting[i].enabled = !swipingNow;
             }
         }
         swipingPrev = swipingNow;

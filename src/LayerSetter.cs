@@ -7,6 +7,7 @@ public class LayerSetter : MonoBehaviour
 
     public void SetLayer()
     {
-        gameObject.layer = layerMask;
+        // The layer is the mask's set bit, e.g. mask 2048 gives layer 11.
+        gameObject.layer = (int)Mathf.Log(layerMask.value, 2);
     }
 }
