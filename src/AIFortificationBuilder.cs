@@ -81,7 +81,7 @@ public class AIFortificationBuilder : MonoBehaviour
             //Algorithm begin
             if (createStep < numHuts)
             {
-                double dir = 360.0 / (float)numHuts * ((float)createStep) + 45;
+                double dir = 360.0 / numHuts * createStep + 45;
                 Vector3 buildPos = BuildingSpawnPosition(dir, hutSep);
                 Quaternion rot = BuildingSpawnRotation(dir);
                 
@@ -100,7 +100,7 @@ public class AIFortificationBuilder : MonoBehaviour
                 createStep++;
             } else if (createStep < size + numHuts)
             {
-                double dir = 360.0 / (float)size * ((float)createStep);
+                double dir = 360.0 / size * createStep;
                 Vector3 buildPos = BuildingSpawnPosition(dir, wallSep);
                 Quaternion rot = BuildingSpawnRotation(dir);
                 //Create wall

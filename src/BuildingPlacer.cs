@@ -242,7 +242,7 @@ public class BuildingPlacer : MonoBehaviour {
                                                     }
                                                     // Each segment charges one building's cost, so
                                                     // together they charge itemCost.
-                                                    Transform createdObject = CreateBuilding(wallHoverTransform[j].position,rotationOfBlock);
+                                                    CreateBuilding(wallHoverTransform[j].position,rotationOfBlock);
                                                 }
                                             }
                                         } else {
@@ -330,7 +330,7 @@ public class BuildingPlacer : MonoBehaviour {
                                            point.z);
         }
         if(reason == ""){
-            Transform createdObject = CreateBuilding(point);
+            CreateBuilding(point);
                 resourceController.CreateFloatingText("-" + itemCost + " Coins",Color.red,floatingTextOffset,team);
          
         }else{

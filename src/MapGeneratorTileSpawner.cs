@@ -130,7 +130,7 @@ public class MapGeneratorTileSpawner : MonoBehaviour {
                 // Tile centres are spaced one tile width apart around the origin. With 3 tiles of
                 // 79, x = 0, 1, 2 gives -79, 0 and 79.
                 Transform t = Instantiate(tile, new Vector3((x - mapWidthInTiles / 2f) * tileWidth + tileWidth / 2f,
-                   tileHeight, (y - mapWidthInTiles / 2f) * tileWidth + tileWidth / 2f), Quaternion.Euler(-90, 0, 0));;
+                   tileHeight, (y - mapWidthInTiles / 2f) * tileWidth + tileWidth / 2f), Quaternion.Euler(-90, 0, 0));
                 navMeshSourceTags[x, y] = t.GetComponent<NavMeshSourceTag>();
                 MapGenerator mapGenerator = t.GetComponent<MapGenerator>();
                 mapGenerator.tileSpawner = this;
@@ -167,9 +167,9 @@ public class MapGeneratorTileSpawner : MonoBehaviour {
         if (tilesToEnable.Count > 0) {
             bool enabledATile = false;
             do {
-                NavMeshSourceTag ns = tilesToEnable.Dequeue();
-                if (!ns.enabled) {
-                    ns.enabled = true;
+                NavMeshSourceTag sourceTag = tilesToEnable.Dequeue();
+                if (!sourceTag.enabled) {
+                    sourceTag.enabled = true;
                     enabledATile = true;
                 }
             } while (!enabledATile && tilesToEnable.Count > 0);
