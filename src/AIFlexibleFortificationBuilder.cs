@@ -81,17 +81,16 @@ public class AIFlexibleFortificationBuilder : MonoBehaviour
             
             float[] distance = new float[segments];
             for (int i = 0; i < segments; i++) {
-                  Vector3 defaultVector = transform.position;
-                  positions[i] = defaultVector;
+                  positions[i] = transform.position;
                   
                   for (float j = 1; j < 7; j += 0.5f) {
                         if (MapUtils.WaterAtPoint(transform.position + new Vector3(j * -Mathf.Cos(i * angleIncrement * Mathf.Deg2Rad), 0, j * -Mathf.Sin(i * angleIncrement * Mathf.Deg2Rad)))) {
                               break;
                         }
                         
-                        Vector3 val = transform.position + new Vector3((j - 1) * -Mathf.Cos(i * angleIncrement * Mathf.Deg2Rad), 0, (j - 1) * -Mathf.Sin(i * angleIncrement * Mathf.Deg2Rad));
-                        positions[i] = val;
-                        distance[i] = Vector3.Distance(transform.position, val);
+                        Vector3 landPoint = transform.position + new Vector3((j - 1) * -Mathf.Cos(i * angleIncrement * Mathf.Deg2Rad), 0, (j - 1) * -Mathf.Sin(i * angleIncrement * Mathf.Deg2Rad));
+                        positions[i] = landPoint;
+                        distance[i] = Vector3.Distance(transform.position, landPoint);
                         
                   }
                   
@@ -99,22 +98,22 @@ public class AIFlexibleFortificationBuilder : MonoBehaviour
             
             
             for (int i = 0; i < segments - 1; i++) {
-                  Transform hut;
+                  Transform buildingPrefab;
                   float choice = UnityEngine.Random.value;
                   if (choice > 0.8f) {
-                        hut = hutPrefab;
+                        buildingPrefab = hutPrefab;
                   } else if (choice > 0.4f) {
-                        hut = catapultFactoryPrefab;
+                        buildingPrefab = catapultFactoryPrefab;
                   } else if (choice > 0.1f) {
-                        hut = stablePrefab;
+                        buildingPrefab = stablePrefab;
                   } else {
-                        hut = archerHutPrefab;
+                        buildingPrefab = archerHutPrefab;
                   }
 
                   // Spawn building
                   
 
-                  QueueSpawnUnit(hut, (transform.position + positions[i])/2, Quaternion.identity, Vector3.one, resourceController.buildingPlacerStorage.GetBuildingRadius(hut.name));
+                  QueueSpawnUnit(buildingPrefab, (transform.position + positions[i])/2, Quaternion.identity, Vector3.one, resourceController.buildingPlacerStorage.GetBuildingRadius(buildingPrefab.name));
 
 
                   // ---- WALL CREATION ----

@@ -53,8 +53,7 @@ public class GlobalUnitController : MonoBehaviour
         {
             currentUnit[i] = 0;
             unitsList[i] = new List<Attack>();
-            int targetIndex = 0;
-            targetIndex = i;
+            int targetIndex = i;
             thread[i] = new Thread(() => UnitProcessingThread(targetIndex));
         }
         StartThreads();
@@ -69,8 +68,7 @@ public class GlobalUnitController : MonoBehaviour
         for (int i = 0; i < logicalCores; i++)
         {
             if (thread[i] != null && thread[i].IsAlive) thread[i].Abort();
-            int targetIndex = 0;
-            targetIndex = i;
+            int targetIndex = i;
             thread[i] = new Thread(() => UnitProcessingThread(targetIndex));
             thread[i].Start();
         }
@@ -146,12 +144,12 @@ public class GlobalUnitController : MonoBehaviour
                 {
                     List<Attack> currentList = unitsList[threadID];
                     int listLength = currentList.Count;
-                    int currentValue = currentUnit[threadID];
+                    int unitIndex = currentUnit[threadID];
                     Attack unit = null;
                     // The main thread adds and removes units, so the unit is read under the list's lock.
                     lock (currentList)
                     {
-                        if (listLength > 0 && currentList != null && currentValue < currentList.Count) unit = currentList[currentValue];
+                        if (listLength > 0 && currentList != null && unitIndex < currentList.Count) unit = currentList[unitIndex];
                     }
                     if (unit != null) unit.SlowUpdate();
 
