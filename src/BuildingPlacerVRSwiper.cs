@@ -58,7 +58,7 @@ public class BuildingPlacerVRSwiper : MonoBehaviour {
         bool swipingNow = false;
 
         // One extra option for the "Select" slot, e.g. 4 buildings give 5 options.
-        int buildingsCount = resourceController.buildingPlacerStorage.buildings.Length +1;
+        int optionsCount = resourceController.buildingPlacerStorage.buildings.Length +1;
 
         // The back button returns to "Select" and counts as a swipe, so the wheel stays fully
         // shown.
@@ -105,19 +105,19 @@ public class BuildingPlacerVRSwiper : MonoBehaviour {
 
 
         // Wraps in both directions: past the last option to 0, and below 0 to the last option.
-        if (optionSelected >= buildingsCount) {
+        if (optionSelected >= optionsCount) {
             optionSelected = 0;
             buildingSelector.ActivateSelectedLabels(optionSelected);
         }
 
         if (optionSelected < 0) {
-            optionSelected = buildingsCount-1;
+            optionSelected = optionsCount-1;
             buildingSelector.ActivateSelectedLabels(optionSelected);
         }
 
-        // Each option spans 360/buildingsCount degrees, e.g. 5 options put option 2 at 144.
+        // Each option spans 360/optionsCount degrees, e.g. 5 options put option 2 at 144.
         // LerpAngle closes 51% of the gap per frame and takes the short way across 0/360.
-        float desiredBuildingRotation = 360f/buildingsCount*optionSelected;
+        float desiredBuildingRotation = 360f/optionsCount*optionSelected;
         buildingRotation = Mathf.LerpAngle(buildingRotation, desiredBuildingRotation, 0.51f);
 
         // Components in disableWhileSelecting are disabled on the frame swiping starts and

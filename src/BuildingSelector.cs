@@ -64,15 +64,15 @@ public class BuildingSelector : MonoBehaviour {
             nameLabel[i].parent = transform;
             costLabel[i].parent = transform;
 
-            TextMesh text = nameLabel[i].GetComponent<TextMesh>();
-            TextMesh text2 = costLabel[i].GetComponent<TextMesh>();
+            TextMesh nameText = nameLabel[i].GetComponent<TextMesh>();
+            TextMesh costText = costLabel[i].GetComponent<TextMesh>();
             if (i == 0) {
-                text.text = "Select";
-                text2.text = "";
+                nameText.text = "Select";
+                costText.text = "";
             } else {
                 // Labels are offset by one because index 0 is "Select".
-                text.text = buildingPlacerStorage.buildings[i - 1].prefab.name;
-                text2.text = "" + buildingPlacerStorage.buildings[i - 1].cost;
+                nameText.text = buildingPlacerStorage.buildings[i - 1].prefab.name;
+                costText.text = "" + buildingPlacerStorage.buildings[i - 1].cost;
             }
             nameLabel[i].localPosition = GetNameLabelPosition(i);
             nameLabel[i].localRotation = GetNameLabelRotation(i);
@@ -87,20 +87,20 @@ public class BuildingSelector : MonoBehaviour {
     /// </summary>
     protected void InstantiateBuildingModels() {
         for (int i = 0; i < optionsCount; i++) {
-            Transform o;
+            Transform optionObject;
 
             if(i == 0) {
                 // "Select" reuses the wheel's first child, so this object needs at least one
                 // child.
-                o = transform.GetChild(0);
+                optionObject = transform.GetChild(0);
             } else {
-                o = Instantiate(buildingPlacerStorage.buildings[i - 1].modelPrefab, transform.position, Quaternion.identity);
-                o.parent = transform;
+                optionObject = Instantiate(buildingPlacerStorage.buildings[i - 1].modelPrefab, transform.position, Quaternion.identity);
+                optionObject.parent = transform;
                 // Set after parenting, so iconScale is relative to the wheel.
-                o.localScale = buildingPlacerStorage.buildings[i - 1].iconScale * Vector3.one;
+                optionObject.localScale = buildingPlacerStorage.buildings[i - 1].iconScale * Vector3.one;
             }
             
-            selectObject.Add(o);
+            selectObject.Add(optionObject);
             selectObject[i].localPosition = GetBuildingPosition(i);
             selectObject[i].localRotation = GetBuildingRotation(i);
         }

@@ -46,13 +46,13 @@ public class GateController : MonoBehaviour
             isUnit = Logic.trilean.mustBeTrue,
             mustBeOnTeam = team.teamID
         };
-        ThreadableTransform friendlyPlayer = bucketGrid.getNearestFriendly(transform.position, 1f, filter);
+        ThreadableTransform friendlyUnit = bucketGrid.getNearestFriendly(transform.position, 1f, filter);
 
-        if (friendlyPlayer != null)
+        if (friendlyUnit != null)
         {
             // The nearest friendly unit must be closer than 1 unit, matching the search radius, or
             // the gate closes.
-            if (Vector3.Distance(transform.position, friendlyPlayer.position) < 1f)
+            if (Vector3.Distance(transform.position, friendlyUnit.position) < 1f)
             {
                 slide.Open();
             }

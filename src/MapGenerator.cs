@@ -76,8 +76,8 @@ public class MapGenerator : MonoBehaviour
             }
             // Margin of a tenth of rows. With rows 50, flags only go where grid x and y are
             // between 5 and 45.
-            float xwidthPercentage = rows / 10f;
-            if(x >= xwidthPercentage && y >= xwidthPercentage && x <= rows - xwidthPercentage && y <= rows - xwidthPercentage && vertices[i].z > -transform.position.y + flagMinTerrainHeight && Random.value > 0.1f)
+            float margin = rows / 10f;
+            if(x >= margin && y >= margin && x <= rows - margin && y <= rows - margin && vertices[i].z > -transform.position.y + flagMinTerrainHeight && Random.value > 0.1f)
             {
                 // Each placed flag is registered at once, so later vertices see it. That is what
                 // keeps flags at least 15 units apart.
@@ -222,7 +222,7 @@ public class MapGenerator : MonoBehaviour
     {
         Mesh mesh = meshFilter.mesh;
         Vector3[] vertices = mesh.vertices;
-        Vector3[] vertices2 = mesh.vertices;
+        Vector3[] smoothedVertices = mesh.vertices;
         for (int i = 0, l = vertices.Length; i < l; i++)
         {
             int x = GetXFromI(i);
@@ -242,9 +242,9 @@ public class MapGenerator : MonoBehaviour
                     averageDivisor++;
                 }
             }
-            vertices2[i].z = averagedWaveHeight / averageDivisor;
+            smoothedVertices[i].z = averagedWaveHeight / averageDivisor;
         }
-        mesh.vertices = vertices2;
+        mesh.vertices = smoothedVertices;
         mesh.RecalculateBounds();
         mesh.RecalculateNormals();
     }

@@ -11,8 +11,8 @@ public class MapUtils : MonoBehaviour {
         // Casts a radius-1 sphere from 50 above the point for 60 units, down to 10 below it. The
         // first Water or Ground hit decides the result. No hit counts as land.
         RaycastHit hit;
-        LayerMask waterLayer = LayerMask.GetMask(new string[] { "Water", "Ground" });
-        if (Physics.SphereCast(point + new Vector3(0, 50, 0), 1, Vector3.down, out hit, 60f, waterLayer)) {
+        LayerMask waterAndGroundMask = LayerMask.GetMask(new string[] { "Water", "Ground" });
+        if (Physics.SphereCast(point + new Vector3(0, 50, 0), 1, Vector3.down, out hit, 60f, waterAndGroundMask)) {
             if (hit.transform.gameObject.layer == LayerMask.NameToLayer("Water")) {
                 return true;
             }
@@ -171,10 +171,10 @@ public class MapUtils : MonoBehaviour {
 
     public static Vector3 LandAtPosition(Vector3 position) {
         RaycastHit hit;
-        LayerMask waterLayer = LayerMask.GetMask(new string[] { "Water", "Ground" });
+        LayerMask waterAndGroundMask = LayerMask.GetMask(new string[] { "Water", "Ground" });
         // The ray starts at y = 10 and reaches down to y = -10. On a miss the input is returned
         // unchanged.
-        if (Physics.Raycast(new Vector3(position.x, 10, position.z), Vector3.down, out hit, 20f, waterLayer)) {
+        if (Physics.Raycast(new Vector3(position.x, 10, position.z), Vector3.down, out hit, 20f, waterAndGroundMask)) {
             return hit.point;
         } else {
             return (position);

@@ -54,9 +54,9 @@ public class PlayerPanelUI : MonoBehaviour
     /// <summary>
     /// Only exactly 1 reads as ON; 0, unset or any other value shows OFF.
     /// </summary>
-    string IntToOnOff(int val)
+    string IntToOnOff(int value)
     {
-        if (val == 1)
+        if (value == 1)
         {
             return "ON";
         }
