@@ -64,7 +64,7 @@ public class BuildingPlacerStorage : MonoBehaviour
 
         public int cost; // how much this building cost when player places it into the world
 
-        public bool lineDraw; // protective wall will be drawn by a cherry bob until player stop clicking
+        public bool lineDraw; // protective wall is drawn as a line of segments while the player drags
 
         public bool enabled; // active in building selection
 
