@@ -109,7 +109,7 @@ public class PlacingTests : GameTest
         Assert.Equal(dx > 0 ? 0 : 180, walls[0].eulerAngles.y, 1);
         Assert.Equal(new[] { "-50 Coins" }, Texts("FloatingText").Select(t => t.text));
 
-        var b = In(p, 0, 5);
+        var b = In(p, 2, 5); // inward, so the line below stays on land when the side starts at the edge
         Drag(b, b + V(0.8f * dx, 0));
         Assert.Equal(190, p.coins);
         Near(b, Built("Wall").Single(w => Mathf.Abs(w.position.z - b.z) < 0.1f).position);
